@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Threading;
+using Selvania.Common;
+using Selvania.DAL;
+using Selvania.Model;
+
+namespace MelveLor.View.More.Synchronize
+{
+  /// <summary>
+  /// Has no timer loop; members are fetched on demand, one page at a time.
+  /// </summary>
+  public sealed class SyncMember : ISynchronize<List<Member>>
+  {
+    public int Interval { get; set; } = -1;
+    private DispatcherTimer timer;
+    private CancellationTokenSource cts = new CancellationTokenSource();
+
+    /// <summary>  
+    /// 同步并返回结果  
+    /// </summary>  
+    public ResultInfo<Tuple<int/*total*/,List<Member>/*members*/>> GetAndUpdate(int pageIndex = 1,int pageSize = 300, string search=null, int birthday = 0)
+    {
+      // Runs on the calling thread and blocks for the network call.
+      ResultInfo<Tuple<int, List<Member>>> result = MemberService.GetMemberList(Global.Setting.Token, pageIndex, pageSize,search,birthday);
+      if (result.IsSucc)
+      {
+        DispatcherHelper.Invoke(() =>
+        {
+          //更新本地缓存
+          UpdateGlobal(result.Data.Item2);
+        });
+      }
+      return result;
+    }
+
+    /// <summary>
+    /// Merges a page into the cached members by OnlineId. A known member takes the new values
+    /// through CopyTo, and its page slot then points at the cached object, so caller and cache
+    /// share instances. New members are appended, and nothing is ever removed.
+    /// </summary>
+    private void UpdateGlobal(List<Member> members)
+    {
+      if (members.Count == 0) return;
+      for (int i = 0; i < members.Count; i++)
+      {
+        var member = members[i];
+        var index = Global.Setting.Members.FindIndex(q => q.OnlineId == member.OnlineId);
+        if (index >= 0)
+        {
+          member.CopyTo(Global.Setting.Members[index]);
+          members[i] = Global.Setting.Members[index];
+        }
+        else
+        {
+          Global.Setting.Members.Add(member);
+        }
+      }
+    }
+
+    public void Dispose()
+    {
+      Stop();
+      cts?.Dispose();
+    }
+
+    /// <summary>  
+    /// 停止同步  
+    /// </summary>  
+    public void Stop()
+    {
+      cts?.Cancel();
+      timer?.Stop();
+    }
+  }
+}

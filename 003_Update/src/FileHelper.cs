@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+
+namespace Update {
+    public static class FileHelper {
+
+        /// <summary>
+        /// Empties the folder but keeps the folder itself. A missing folder is a no-op. Entries
+        /// that throw IOException are skipped and left in place; other exceptions propagate.
+        /// </summary>
+        public static void DeleteFolderFiles(string path) {
+            if (!Directory.Exists(path)) { return; }
+
+            var dir = new DirectoryInfo(path);
+            var fileinfos = dir.GetFileSystemInfos();
+            foreach (var info in fileinfos) {
+                try {
+                    if (info is FileInfo) {
+                        (info as FileInfo).Delete();
+                    } else if (info is DirectoryInfo) {
+                        (info as DirectoryInfo).Delete(true);
+                    }
+                } catch (IOException) { }
+            }
+        }
+
+        /// <summary>
+        /// 获取文件的哈希值
+        /// </summary>
+        /// <param name="file">要获取文件</param>
+        /// <returns>文件哈希值</returns>
+        public static string GetFileMD5(FileInfo file) {
+            // The parameterless Create() returns the configured default algorithm. Hashes only
+            // compare equal when both were made with the same setup.
+            var hash = HashAlgorithm.Create();
+            using (var stream = file.OpenRead()) {
+                var md5str = BitConverter.ToString(hash.ComputeHash(stream));
+                return md5str;    //哈希字符串1A-B2-34-9F
+            }
+        }
+
+        /// <summary>
+        /// 对比文件的哈希值
+        /// </summary>
+        /// <param name="s_file">对比文件的地址</param>
+        /// <param name="t_file">对比文件的地址</param>
+        /// <returns>true/false</returns>
+        public static bool CompareFile(FileInfo s_file, FileInfo t_file) {
+            // Reads both files in full. Both files must exist.
+            return GetFileMD5(s_file) == GetFileMD5(t_file);
+        }
+
+
+        /// <summary>
+        /// Returns before the copy finishes. Each chunk is read with BeginRead, and the next read
+        /// starts from the completion of the previous one. callback gets (true, fraction copied)
+        /// after each chunk, or (false, 0) if the synchronous part throws.
+        /// </summary>
+        public static void CopyToAsync(FileInfo s_file, FileInfo t_file, Action<Tuple<bool, double>> callback) {
+            try {
+                int buff_size = 4096;
+                FileStream s_stream = s_file.OpenRead();
+                FileStream t_stream = t_file.Create();
+                int total_length = (int)s_stream.Length;
+                int read_length = 0;
+
+                // An empty file never enters the read loop, so completion (true, 1) is reported
+                // here once.
+                if (total_length == 0) {
+                    s_stream.Close();
+                    t_stream.Close();
+                    callback(new Tuple<bool, double>(true, 1));
+                    return;
+                }
+
+                Action cycle = null;
+                cycle = () => {
+                    // The loop ends when every byte has been read. The final chunk has already
+                    // reported progress 1 by this point.
+                    int m_count = total_length - read_length;
+                    if (m_count == 0) {
+                        s_stream.Close();
+                        t_stream.Close();
+                        return;
+                    }
+                    // The last chunk is sized to the remainder. For example, 10000 bytes are read
+                    // as 4096, 4096 and 1808, reporting 0.4096, 0.8192 and 1.
+                    byte[] buff = new byte[Math.Min(buff_size, m_count)];
+                    s_stream.BeginRead(buff, 0, buff.Length, new AsyncCallback((ar) => {
+                        read_length += s_stream.EndRead(ar);
+                        t_stream.Write(buff, 0, buff.Length);
+                        var progress = (double)read_length / (double)total_length;
+                        callback(new Tuple<bool, double>(true, progress));
+                        cycle();
+                    }), null);
+                };
+                cycle();
+            } catch {
+                callback(new Tuple<bool, double>(false, 0));
+            }
+        }
+
+    }
+}
