@@ -10,9 +10,11 @@ namespace Update {
                 ShutdownMode = ShutdownMode.OnMainWindowClose
             };
 
-            // Any start without "update" as the first argument restores from the backup instead of
-            // updating.
-            if (args == null || args.Length == 0 || args[0] != "update") {
+            // "build" opens the package builder, "update" updates; any other start restores from
+            // the backup.
+            if (args != null && args.Length > 0 && args[0] == "build") {
+                app.Run(new Build());
+            } else if (args == null || args.Length == 0 || args[0] != "update") {
                 app.Run(new Replace(true));
             } else {
                 app.Run(new Replace());
