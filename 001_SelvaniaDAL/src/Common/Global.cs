@@ -1,0 +1,25 @@
+using System.Configuration;
+
+namespace Selvania.Common
+{
+    /// <summary>
+    /// 全局数据：各地址读自程序配置文件的 appSettings
+    /// </summary>
+    public static class Global
+    {
+        /// <summary>
+        /// 后台接口地址（配置 ApiUrl）
+        /// </summary>
+        public static string ApiUrl { get; set; } = ConfigurationManager.AppSettings["ApiUrl"];
+
+        /// <summary>
+        /// 推送地址（配置 SocketUrl）
+        /// </summary>
+        public static string SocketUrl { get; set; } = ConfigurationManager.AppSettings["SocketUrl"];
+
+        /// <summary>
+        /// 图片服务地址（配置 ImagesUrl）
+        /// </summary>
+        public static string ImagesUrl { get; set; } = ConfigurationManager.AppSettings["ImagesUrl"];
+    }
+}
