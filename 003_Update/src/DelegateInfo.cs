@@ -1,6 +1,6 @@
 using System;
 
-namespace Update {
+namespace Selvania.Model {
     /// <summary>
     /// Pairs a delegate with its arguments. Name is the key for replacing or cancelling a queued
     /// idle run.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Update {
+namespace Selvania.Common {
 	public static class DictionaryEx {
 		/// <summary>
 		/// Overwrites an existing key instead of throwing as Add does.

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
+using Selvania.Model;
 
-namespace Update {
+namespace Selvania.Common {
     public static class DispatcherHelper {
         private static Dictionary<int, DelegateInfo> delayQueue = new Dictionary<int, DelegateInfo>();
         /// <summary>

@@ -5,6 +5,8 @@ using System.IO;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using Selvania.Common;
+using Selvania.Model;
 
 namespace Update {
     /// <summary>

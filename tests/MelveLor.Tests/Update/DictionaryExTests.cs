@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Update;
+using Selvania.Common;
 using Xunit;
 
 namespace MelveLor.Tests.Update {
