@@ -1,10 +1,11 @@
+extern alias UpdateExe;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
-using Update;
+using UpdateExe::Update;
 using Xunit;
 
 namespace MelveLor.Tests.Update {
