@@ -1,3 +1,4 @@
+using Selvania.Model;
 using System.Configuration;
 
 namespace Selvania.Common
@@ -21,5 +22,15 @@ namespace Selvania.Common
         /// 图片服务地址（配置 ImagesUrl）
         /// </summary>
         public static string ImagesUrl { get; set; } = ConfigurationManager.AppSettings["ImagesUrl"];
+
+        /// <summary>
+        /// 登录的店铺
+        /// </summary>
+        public static Setting Setting { get; set; }
+
+        /// <summary>
+        /// 拖动锁：同一时间只有一个拖动
+        /// </summary>
+        public static bool LockerOfDrag { get; set; }
     }
 }
