@@ -90,7 +90,7 @@ namespace MelveLor.View.Behaviors
             if (!Application.Current.MainWindow.IsActive) return;
 
             var last = inputs.Last();
-            var focused = Keyboard.FocusedElement;
+            var focused = System.Windows.Input.Keyboard.FocusedElement;
             if (focused == null)
             {
                 last.Focus();

@@ -1,5 +1,4 @@
 using MelveLor.Animation;
-using MelveLor.Base;
 using Selvania.Common;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using MelveLor.Animation;
-using MelveLor.Resource;
 using Selvania.Model;
 using System;
 using System.Windows;

@@ -1,4 +1,3 @@
-using MelveLor.Resource;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,5 +1,4 @@
 using MelveLor.Animation;
-using MelveLor.Resource;
 using Selvania.Common;
 using System;
 using System.Windows;

@@ -1,0 +1,29 @@
+using MelveLor.ViewModel.Keyboard;
+using System.Windows.Controls;
+
+namespace MelveLor.View.Keyboard
+{
+    /// <summary>
+    /// HandwritingKeyboard.xaml 的交互逻辑：手写键盘
+    /// </summary>
+    public partial class HandwritingKeyboard : UserControl
+    {
+        HandwritingKeyboardController controller;
+
+        public HandwritingKeyboard()
+        {
+            InitializeComponent();
+            controller = new HandwritingKeyboardController(this);
+            this.DataContext = controller;
+        }
+
+        /// <summary>
+        /// 清空手写和候选词
+        /// </summary>
+        public void Reset()
+        {
+            this.ink.Strokes.Clear();
+            controller.Words.Clear();
+        }
+    }
+}
