@@ -38,7 +38,17 @@ namespace BackOffice
 
         public string Body { get; set; }
 
+        /// <summary>
+        /// The request's path, without the leading and trailing '/'.
+        /// </summary>
+        public string Path { get; set; }
+
         public string this[string name] => this.Query[name];
+
+        /// <summary>
+        /// The body as a JSON object (empty when there is no body).
+        /// </summary>
+        public JObject Json => JObject.Parse(string.IsNullOrEmpty(this.Body) ? "{}" : this.Body);
 
         public long Long(string name) => long.TryParse(this.Query[name], out var v) ? v : 0;
 
@@ -55,6 +65,16 @@ namespace BackOffice
     public sealed class RefusedException : Exception
     {
         public RefusedException(string message) : base(message) { }
+    }
+
+    /// <summary>
+    /// An answer sent as it is, outside the envelope; no body answers 404.
+    /// </summary>
+    public sealed class RawAnswer
+    {
+        public byte[] Body { get; set; }
+
+        public string ContentType { get; set; }
     }
 
     public sealed partial class BackOfficeServer : IDisposable
@@ -114,34 +134,46 @@ namespace BackOffice
             try
             {
                 var path = context.Request.Url.AbsolutePath.Trim('/');
-                if (!this.routes.TryGetValue(path, out var route))
+                // A path with no route of its own goes to the route of its nearest parent folder.
+                var folder = path;
+                Tuple<MethodInfo, bool> route;
+                while (!this.routes.TryGetValue(folder, out route))
                 {
-                    context.Response.StatusCode = 404;
-                    context.Response.Close();
-                    return;
+                    if (folder.IndexOf('/') < 0)
+                    {
+                        Write(context, null, null);
+                        return;
+                    }
+                    folder = folder.Substring(0, folder.LastIndexOf('/'));
                 }
                 string body;
                 using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
                 {
                     body = reader.ReadToEnd();
                 }
-                var request = new Request { Query = context.Request.QueryString, Body = body };
+                var request = new Request { Query = context.Request.QueryString, Body = body, Path = path };
+                object values;
                 lock (this.locker)
                 {
                     if (route.Item2 && request["key"] != (string)this.Data["account"]["key"])
                     {
                         throw new RefusedException("key 无效，请重新登录");
                     }
-                    var values = route.Item1.Invoke(this, new object[] { request });
-                    if (values is Tuple<object, string> paged)
-                    {
-                        envelope["values"] = ToToken(paged.Item1);
-                        envelope["errmsg"] = paged.Item2;
-                    }
-                    else
-                    {
-                        envelope["values"] = ToToken(values);
-                    }
+                    values = route.Item1.Invoke(this, new object[] { request });
+                }
+                if (values is RawAnswer raw)
+                {
+                    Write(context, raw.Body, raw.ContentType);
+                    return;
+                }
+                if (values is Tuple<object, string> paged)
+                {
+                    envelope["values"] = ToToken(paged.Item1);
+                    envelope["errmsg"] = paged.Item2;
+                }
+                else
+                {
+                    envelope["values"] = ToToken(values);
                 }
                 envelope["succeed"] = true;
             }
@@ -150,10 +182,20 @@ namespace BackOffice
                 var error = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
                 envelope["errmsg"] = error is RefusedException ? error.Message : "服务器错误：" + error.Message;
             }
-            var bytes = Encoding.UTF8.GetBytes(envelope.ToString(Formatting.None));
-            context.Response.ContentType = "application/json; charset=utf-8";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            Write(context, Encoding.UTF8.GetBytes(envelope.ToString(Formatting.None)), "application/json; charset=utf-8");
+        }
+
+        private static void Write(HttpListenerContext context, byte[] body, string contentType)
+        {
+            if (body == null)
+            {
+                context.Response.StatusCode = 404;
+                context.Response.Close();
+                return;
+            }
+            context.Response.ContentType = contentType;
+            context.Response.ContentLength64 = body.Length;
+            context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
         }
 

@@ -1,0 +1,41 @@
+// Stand-in for the shop's back-office server: the routes of Selvania.DAL.PrintService (the printers
+// with their bound templates, the product categories each printer prints).
+using Newtonsoft.Json.Linq;
+using System.Linq;
+
+namespace BackOffice
+{
+    public sealed partial class BackOfficeServer
+    {
+        [Route("api/Printer/GetPrinterModels")]
+        private object GetPrinterModels(Request request)
+        {
+            return this.Table("sv_catering_printer").DeepClone();
+        }
+
+        [Route("api/Printer/GetPrinterAssociated")]
+        private object GetPrinterAssociated(Request request)
+        {
+            return this.Table("printer_association").DeepClone();
+        }
+
+        /// <summary>
+        /// The printer prints the posted categories from now on.
+        /// </summary>
+        [Route("api/Printer/RapidSetProcut")]
+        private object RapidSetProcut(Request request)
+        {
+            var model = request.Json;
+            var printerId = (long)model["sv_printer_id"];
+            this.Find("sv_catering_printer", "sv_printer_id", printerId, "打印机不存在");
+            var association = this.Table("printer_association").Children<JObject>().FirstOrDefault(q => (long)q["PrinterId"] == printerId);
+            if (association == null)
+            {
+                association = new JObject { { "OnlineId", this.NextId("printer_association", "OnlineId") }, { "UserId", model["user_id"] }, { "PrinterId", printerId } };
+                this.Table("printer_association").Add(association);
+            }
+            association["CategoryIdJson"] = string.Join(",", model["ProcutCategoryList"].Select(q => (int)q["ProcutCategoryId"]));
+            return null;
+        }
+    }
+}
