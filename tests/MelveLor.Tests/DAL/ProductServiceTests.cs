@@ -1,0 +1,58 @@
+using Selvania.DAL;
+using Selvania.Model;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace MelveLor.Tests.DAL
+{
+    public class ProductServiceTests : BackOfficeTest
+    {
+        [Fact]
+        public void Products_are_listed_by_category_and_search_a_page_at_a_time()
+        {
+            Assert.Equal(new[] { "热菜", "主食", "酒水" }, ProductService.GetFirstCategory(Key, true).Data.Select(q => q.Name));
+            Assert.Equal(new long[] { 11, 12 }, ProductService.GetCategoryById(Key, 1, 1, 1000).Data.Select(q => q.OnlineId));
+
+            var page = ProductService.GetProductList(Key, 2, 2, 1);
+            Assert.Equal(5, page.Data.Item1);
+            Assert.Equal(new long[] { 4, 6 }, page.Data.Item2.Select(q => q.OnlineId));
+            Assert.Equal(new long[] { 4, 6 }, ProductService.GetProductList(Key, 1, 10, 1, 12).Data.Item2.Select(q => q.OnlineId));
+            Assert.Equal(new long[] { 3, 5 }, ProductService.GetProductList(Key, 1, 10, search: "米饭;6900000000059").Data.Item2.Select(q => q.OnlineId));
+            Assert.Equal(6, ProductService.GetProductList(Key, 1, 10, search: "2820001012345", code: "20001").Data.Item2.Single().OnlineId);
+        }
+
+        [Fact]
+        public void A_sold_out_mark_shows_in_the_next_lists()
+        {
+            Assert.Equal(new long[] { 4 }, ProductService.GetSelectList(Key).Data.Select(q => q.OnlineId));
+            Assert.True(ProductService.OperateProductExtend(Key, new sv_product_extend { product_id = 1, sv_is_select = true, sv_select_count = 3, sv_select_remaining = 3 }).IsSucc);
+            Assert.True(ProductService.OperateProductExtend(Key, new sv_product_extend { product_id = 4 }).IsSucc);
+
+            var product = ProductService.GetSelectList(Key).Data.Single();
+            Assert.Equal((1L, 3m, 3m), (product.OnlineId, product.QuantityOfObvevik, product.TotalQuantityOfObvevik));
+            Assert.False(ProductService.GetProductList(Key, 1, 10, 1, 12).Data.Item2.Single(q => q.OnlineId == 4).IsObvevik);
+            Assert.Equal("设置沽清失败：商品不存在", ProductService.OperateProductExtend(Key, new sv_product_extend { product_id = 99 }).Msg);
+        }
+
+        [Fact]
+        public void A_placed_order_is_held_on_its_table_and_a_second_one_adds_its_dishes()
+        {
+            var serial = ProductService.GetSerialNo(Key).Data;
+            Assert.Equal("0005", serial);
+            var order = new without_list { sv_table_id = 2, sv_person_num = 3, everyday_serialnumber = serial, sv_order_total_money = 28, prlist = new List<without_product> { new without_product { product_id = 1, product_num = 1, product_price = 28 } } };
+            Assert.Equal(serial, ProductService.PlaceOrder(Key, order).Data);
+
+            order.everyday_serialnumber = ProductService.GetSerialNo(Key).Data;
+            order.sv_order_total_money = 10;
+            order.prlist[0] = new without_product { product_id = 3, product_num = 2, product_price = 5 };
+            Assert.Equal("0006", ProductService.PlaceOrder(Key, order).Data);
+
+            var held = OrderService.GetGuandanmModelByTableId(Key, 2, 0).Data;
+            Assert.Equal((serial, 38m), (held.everyday_serialnumber, held.sv_order_total_money));
+            Assert.Equal(new long[] { 1, 3 }, held.prlist.Select(q => q.product_id));
+            var table = CateringService.GetCashierRegionTableInfo(Key).Data.CateringTablePageList.Single(q => q.sv_table_id == 2);
+            Assert.Equal((EnumTableUsingState.在审慎, 3), (table.sv_table_using_state, table.sv_table_use_number));
+        }
+    }
+}
