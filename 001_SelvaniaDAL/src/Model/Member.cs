@@ -101,6 +101,20 @@ namespace Selvania.Model
     }
 
     /// <summary>
+    /// 会员扩展
+    /// </summary>
+    public static class MemberEx
+    {
+        /// <summary>
+        /// 独立的副本；member 为 null（新增会员）时为 null
+        /// </summary>
+        public static Member Copy(this Member member)
+        {
+            return member == null ? null : JsonConvert.DeserializeObject<Member>(JsonConvert.SerializeObject(member));
+        }
+    }
+
+    /// <summary>
     /// 会员等级
     /// </summary>
     public class sv_memberlevel

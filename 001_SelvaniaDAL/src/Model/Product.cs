@@ -1,5 +1,8 @@
 using Newtonsoft.Json;
+using Selvania.Common;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Selvania.Model
 {
@@ -98,11 +101,63 @@ namespace Selvania.Model
         }
 
         /// <summary>
+        /// 售价
+        /// </summary>
+        public decimal UnitPrice { get; set; }
+
+        /// <summary>
+        /// 最低售价（折扣后不低于此价）
+        /// </summary>
+        public decimal MinimumPrice { get; set; }
+
+        /// <summary>
+        /// 会员价
+        /// </summary>
+        public decimal UnitPriceOfMember { get; set; }
+
+        /// <summary>
+        /// 套餐的分组
+        /// </summary>
+        public List<PackageGroup> PackageGroups { get; set; }
+
+        /// <summary>
         /// 把各项数据复制到 target（缓存中的同一商品）
         /// </summary>
         public void CopyTo(Product target)
         {
-            JsonConvert.PopulateObject(JsonConvert.SerializeObject(this), target);
+            JsonConvert.PopulateObject(JsonConvert.SerializeObject(this), target, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
+        }
+
+        /// <summary>
+        /// 点单的菜品：按售价、折扣计价；套餐的各分组中的商品取自缓存（未缓存的略过）
+        /// </summary>
+        public SettleOfProduct ToSettleOfProduct(decimal quantity, decimal discount)
+        {
+            var product = new SettleOfProduct { Product = this, QuantityOfBuy = quantity, Discount = discount, UnitPriceOfOriginal = this.UnitPrice, MinimumPrice = this.MinimumPrice };
+            foreach (var group in this.ProductType == 2 && this.PackageGroups != null ? this.PackageGroups : new List<PackageGroup>())
+            {
+                var productGroup = new PackageProductGroup { Type = group.Type, SelectedCount = group.SelectedCount };
+                foreach (var item in group.Items)
+                {
+                    var cached = Global.Setting.Products.FirstOrDefault(q => q.OnlineId == item.ProductId);
+                    if (cached == null)
+                        continue;
+                    var packageProduct = cached.ToSettleOfProduct(item.Quantity, 1);
+                    packageProduct.IsRequired = item.IsRequired;
+                    productGroup.PackageProducts.Add(packageProduct);
+                }
+                product.PackageProductGroups.Add(productGroup);
+            }
+            product.CalculatePrice();
+            return product;
+        }
+
+        /// <summary>
+        /// 沽清设置
+        /// </summary>
+        public sv_product_extend ToSvProduct()
+        {
+            return new sv_product_extend { product_id = this.OnlineId, sv_is_select = this.IsObvevik, sv_select_count = this.TotalQuantityOfObvevik, sv_select_remaining = this.QuantityOfObvevik };
         }
     }
 
@@ -115,6 +170,36 @@ namespace Selvania.Model
         /// 称重
         /// </summary>
         public const int ByWeight = 1;
+    }
+
+    /// <summary>
+    /// 套餐的分组
+    /// </summary>
+    public class PackageGroup
+    {
+        /// <summary>
+        /// 0：固定；1：从中选 SelectedCount 个
+        /// </summary>
+        public int Type { get; set; }
+
+        public int SelectedCount { get; set; }
+
+        public List<PackageItem> Items { get; set; } = new List<PackageItem>();
+    }
+
+    /// <summary>
+    /// 套餐分组中的商品
+    /// </summary>
+    public class PackageItem
+    {
+        public long ProductId { get; set; }
+
+        public decimal Quantity { get; set; }
+
+        /// <summary>
+        /// 必选
+        /// </summary>
+        public bool IsRequired { get; set; }
     }
 
     /// <summary>

@@ -1,20 +1,12 @@
 using Newtonsoft.Json;
-using System;
 
 namespace Selvania.Model
 {
     /// <summary>
     /// 订单
     /// </summary>
-    public class order_list
+    public class order_list : OrderModel
     {
-        public long order_id { get; set; }
-
-        /// <summary>
-        /// 单号
-        /// </summary>
-        public string order_running_id { get; set; }
-
         public int sv_table_id { get; set; }
 
         public string sv_table_name { get; set; }
@@ -23,14 +15,15 @@ namespace Selvania.Model
 
         public string everyday_serialnumber { get; set; }
 
-        public DateTime order_datetime { get; set; }
-
-        public decimal order_money { get; set; }
-
         /// <summary>
         /// 收货人电话（外卖订单才有）
         /// </summary>
         public string recipient_phone { get; set; }
+
+        /// <summary>
+        /// 收货地址
+        /// </summary>
+        public string recipient_address { get; set; }
 
         /// <summary>
         /// 反结账

@@ -1,5 +1,7 @@
+using Selvania.Common;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Selvania.Model
 {
@@ -50,9 +52,34 @@ namespace Selvania.Model
         public string sv_remark { get; set; }
 
         /// <summary>
+        /// 反结账
+        /// </summary>
+        public bool is_anti_settlement { get; set; }
+
+        /// <summary>
         /// 菜品
         /// </summary>
         public List<without_product> prlist { get; set; }
+
+        /// <summary>
+        /// 转为当前订单：菜品都是已下单的
+        /// </summary>
+        public SettleOfOrder ToSettleOfOrder()
+        {
+            var order = new SettleOfOrder
+            {
+                WithoutListId = this.sv_without_list_id,
+                TableId = this.sv_table_id,
+                TableName = this.sv_table_name,
+                PersonNum = this.sv_person_num,
+                SerialNo = this.everyday_serialnumber,
+                OrderTime = this.sv_without_list_date,
+                IsAntiSettlement = this.is_anti_settlement
+            };
+            foreach (var item in this.prlist ?? new List<without_product>())
+                order.Products.Add(item.ToSettleOfProduct());
+            return order;
+        }
     }
 
     /// <summary>
@@ -84,5 +111,24 @@ namespace Selvania.Model
         /// 叫起状态，0：无；1：等叫；2：已叫起
         /// </summary>
         public int sv_is_rouse { get; set; }
+
+        /// <summary>
+        /// 转为订单中的菜品：商品取自缓存，没有时按编号、名称新建；全部退掉的为已退，否则数量为未退的
+        /// </summary>
+        public SettleOfProduct ToSettleOfProduct()
+        {
+            var returned = this.sv_return_num > 0 && this.sv_return_num >= this.product_num;
+            var product = new SettleOfProduct
+            {
+                Product = Global.Setting.Products.FirstOrDefault(q => q.OnlineId == this.product_id) ?? new Product { OnlineId = this.product_id, Name = this.sv_p_name },
+                QuantityOfBuy = returned ? this.product_num : this.product_num - this.sv_return_num,
+                UnitPriceOfOriginal = this.product_price,
+                StatusOfCallUp = this.sv_is_rouse,
+                StatusOfReturn = returned ? 2 : 0,
+                WithoutListProductId = this.sv_without_product_id
+            };
+            product.CalculatePrice();
+            return product;
+        }
     }
 }
