@@ -42,6 +42,23 @@ namespace Selvania.Model
     }
 
     /// <summary>
+    /// 一次打印选中的打印机（取自 CateringKitchenPrinterModel）：ip 为网络打印机的 IP 或本机打印机的名称
+    /// </summary>
+    public class PrinterInfo
+    {
+        public int id { get; set; }
+
+        public string ip { get; set; }
+
+        public string port { get; set; }
+
+        /// <summary>
+        /// 打印份数
+        /// </summary>
+        public int printCount { get; set; }
+    }
+
+    /// <summary>
     /// 打印机与商品分类的关联
     /// </summary>
     public class PrinterAssociation : EntityBase
