@@ -1,3 +1,4 @@
+using MelveLor.View.More.Synchronize;
 using Selvania.Common;
 using System;
 using System.Collections.Generic;
@@ -22,6 +23,8 @@ namespace MelveLor
         {
             InitializeComponent();
             Instance = this;
+            DataSynchronize.Instance.BeginAll();
+            Closed += (s, e) => DataSynchronize.Instance.StopAll();
             // 菜单项按添加的顺序排列，启动时显示第一项：this.AddMenu("名称", () => 创建界面);
             if (menus.Count > 0) Select(menus.Keys.First());
         }

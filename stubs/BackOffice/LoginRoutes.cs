@@ -1,5 +1,5 @@
 // Stand-in for the shop's back-office server: the routes of Selvania.DAL.LoginService (signing in
-// with the account in data.json, switching a module config of the shop).
+// with the account in data.json, reading and switching the module configs of the shop).
 using Newtonsoft.Json.Linq;
 using System.Linq;
 
@@ -28,6 +28,12 @@ namespace BackOffice
                 { "IsDinner", account["IsDinner"] }, { "IsCatering", account["IsCatering"] }, { "PrintOfRecharge", account["PrintOfRecharge"] },
                 { "MemberLevels", this.Table("sv_memberlevel") }, { "MemberGroups", this.Table("sv_membergroup") }
             };
+        }
+
+        [Route("api/UserModuleConfig/GetUserModuleConfigList")]
+        private object GetUserModuleConfigList(Request request)
+        {
+            return this.Table("user_module_config").DeepClone();
         }
 
         [Route("api/UserModuleConfig/UpdateUserConfigIsEnable")]

@@ -3,6 +3,7 @@ using Selvania.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Collections.Generic;
 
 namespace Selvania.DAL
 {
@@ -42,6 +43,42 @@ namespace Selvania.DAL
             {
                 AppLogger.Error(ex.Message, ex);
                 result.Msg = "登录期间，应用程序发生错误";
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// 获取店铺的模块配置
+        /// </summary>
+        /// <returns></returns>
+        public static ResultInfo<List<UserModuleConfigModel>> GetUserModuleConfigList(string token)
+        {
+            var result = new ResultInfo<List<UserModuleConfigModel>>();
+
+            try
+            {
+                var url = "/api/UserModuleConfig/GetUserModuleConfigList?key=" + token;
+
+                var ret = new HttpHelper().HttpGet<CheckResult>(url);
+                if (!ret.IsSucc) { result.Msg = ret.Msg; return result; }
+
+                CheckResult checkRet = ret.Data;
+                if (!checkRet.succeed || checkRet.values == null)
+                {
+                    result.Msg = "获取模块配置失败" + checkRet.ToErrorMsg();
+                    return result;
+                }
+
+                result.Data = ((JArray)checkRet.values).ToObject<List<UserModuleConfigModel>>();
+                result.IsSucc = true;
+
+                return result;
+            }
+            catch (Exception ex)
+            {
+                AppLogger.Error(ex.Message, ex);
+                result.Msg = "获取模块配置期间，应用程序发生错误";
             }
 
             return result;

@@ -87,6 +87,38 @@ namespace MelveLor.View.More.Synchronize
     }
 
     /// <summary>
+    /// 优先本地获取缓存，若未获取到则从服务器获取并更新缓存
+    /// </summary>
+    /// <param name="callback">异步回调</param>
+    public void GetOrSync(Action<ResultInfo<List<Employee>>> callback)
+    {
+      if (hasSync)
+      {
+        callback?.Invoke(new ResultInfo<List<Employee>> { Data = Global.Setting.Employees, IsSucc = true });
+      }
+      else
+        ThreadHelper.CreateThread(() =>
+        {
+          using (var db = new DataBase())
+          {
+            var syncRecords = db.Set<SyncRecord>().Where(q => q.UserId == Global.Setting.UserInfo.user_id && q.TableName == "Employee").ToList();
+            if (syncRecords.Count > 0)//有同步记录
+            {
+              hasSync = true;
+              var list = db.Set<Employee>().Where(q => q.UserId == Global.Setting.UserInfo.user_id).ToList();
+              DispatcherHelper.Invoke(() =>
+              {
+                Global.Setting.Employees = list;
+                callback?.Invoke(new ResultInfo<List<Employee>> { Data = list, IsSucc = true });
+              });
+            }
+            else//无同步记录
+              Begin(callback);
+          }
+        });
+    }
+
+    /// <summary>
     /// Mirrors the server list into the current user's rows, matched by OnlineId. For example,
     /// local {1,2} and server {2,3} updates 2, deletes 1 and adds 3.
     /// </summary>

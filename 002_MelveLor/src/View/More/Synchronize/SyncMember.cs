@@ -11,19 +11,54 @@ namespace MelveLor.View.More.Synchronize
   /// <summary>
   /// Has no timer loop; members are fetched on demand, one page at a time.
   /// </summary>
-  public sealed class SyncMember : ISynchronize<List<Member>>
+  public sealed class SyncMember : ISynchronize<List<Selvania.Model.Member>>
   {
     public int Interval { get; set; } = -1;
     private DispatcherTimer timer;
     private CancellationTokenSource cts = new CancellationTokenSource();
+    private bool hasSync;
+
+    /// <summary>
+    /// 同步第一页并更新缓存
+    /// </summary>
+    /// <param name="callback">ui主线程回调</param>
+    public void Begin(Action<ResultInfo<List<Selvania.Model.Member>>> callback = null)
+    {
+      Stop();
+      cts = new CancellationTokenSource();
+      var token = cts.Token;
+      ThreadHelper.QueueUserWorkItem(() =>
+      {
+        var page = GetAndUpdate();
+        if (token.IsCancellationRequested) return;
+        var result = new ResultInfo<List<Selvania.Model.Member>> { IsSucc = page.IsSucc, Msg = page.Msg, Data = page.Data?.Item2 };
+        DispatcherHelper.Invoke(() =>
+        {
+          if (result.IsSucc) hasSync = true;
+          callback?.Invoke(result);
+        });
+      });
+    }
+
+    /// <summary>
+    /// 优先本地获取缓存，若未获取到则从服务器获取并更新缓存
+    /// </summary>
+    /// <param name="callback">异步回调</param>
+    public void GetOrSync(Action<ResultInfo<List<Selvania.Model.Member>>> callback)
+    {
+      if (hasSync)
+        callback?.Invoke(new ResultInfo<List<Selvania.Model.Member>> { Data = Global.Setting.Members, IsSucc = true });
+      else
+        Begin(callback);
+    }
 
     /// <summary>  
     /// 同步并返回结果  
     /// </summary>  
-    public ResultInfo<Tuple<int/*total*/,List<Member>/*members*/>> GetAndUpdate(int pageIndex = 1,int pageSize = 300, string search=null, int birthday = 0)
+    public ResultInfo<Tuple<int/*total*/,List<Selvania.Model.Member>/*members*/>> GetAndUpdate(int pageIndex = 1,int pageSize = 300, string search=null, int birthday = 0)
     {
       // Runs on the calling thread and blocks for the network call.
-      ResultInfo<Tuple<int, List<Member>>> result = MemberService.GetMemberList(Global.Setting.Token, pageIndex, pageSize,search,birthday);
+      ResultInfo<Tuple<int, List<Selvania.Model.Member>>> result = MemberService.GetMemberList(Global.Setting.Token, pageIndex, pageSize,search,birthday);
       if (result.IsSucc)
       {
         DispatcherHelper.Invoke(() =>
@@ -40,7 +75,7 @@ namespace MelveLor.View.More.Synchronize
     /// through CopyTo, and its page slot then points at the cached object, so caller and cache
     /// share instances. New members are appended, and nothing is ever removed.
     /// </summary>
-    private void UpdateGlobal(List<Member> members)
+    private void UpdateGlobal(List<Selvania.Model.Member> members)
     {
       if (members.Count == 0) return;
       for (int i = 0; i < members.Count; i++)

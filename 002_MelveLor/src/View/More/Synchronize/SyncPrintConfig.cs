@@ -40,6 +40,18 @@ namespace MelveLor.View.More.Synchronize
       });
     }
 
+    /// <summary>
+    /// 优先本地获取缓存，若未获取到则从服务器获取并更新缓存
+    /// </summary>
+    /// <param name="callback">异步回调</param>
+    public void GetOrSync(Action<ResultInfo<List<CateringKitchenPrinterModel>>> callback)
+    {
+      if (Global.Setting.PrinterModels.Count > 0)
+        callback?.Invoke(new ResultInfo<List<CateringKitchenPrinterModel>> { Data = Global.Setting.PrinterModels, IsSucc = true });
+      else
+        Begin(callback);
+    }
+
     public void Dispose()
     {
       Stop();

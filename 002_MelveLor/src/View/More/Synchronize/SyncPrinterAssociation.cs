@@ -72,6 +72,28 @@ namespace MelveLor.View.More.Synchronize
       });
     }
 
+    /// <summary>
+    /// 优先本地数据库获取，若无同步记录则从服务器获取并更新数据库
+    /// </summary>
+    /// <param name="callback">异步回调</param>
+    public void GetOrSync(Action<ResultInfo<List<PrinterAssociation>>> callback)
+    {
+      ThreadHelper.CreateThread(() =>
+      {
+        using (var db = new DataBase())
+        {
+          var syncRecords = db.Set<SyncRecord>().Where(q => q.UserId == Global.Setting.UserInfo.user_id && q.TableName == "PrinterAssociation").ToList();
+          if (syncRecords.Count > 0)//有同步记录
+          {
+            var list = db.Set<PrinterAssociation>().Where(q => q.UserId == Global.Setting.UserInfo.user_id).ToList();
+            DispatcherHelper.Invoke(() => callback?.Invoke(new ResultInfo<List<PrinterAssociation>> { Data = list, IsSucc = true }));
+          }
+          else//无同步记录
+            Begin(callback);
+        }
+      });
+    }
+
     public void Dispose()
     {
       Stop();
