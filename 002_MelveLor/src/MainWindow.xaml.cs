@@ -25,6 +25,7 @@ namespace MelveLor
             Instance = this;
             DataSynchronize.Instance.BeginAll();
             Closed += (s, e) => DataSynchronize.Instance.StopAll();
+            View.SecondaryScreen.SecondaryScreenWindow.Open(this);
             // 菜单项按添加的顺序排列，启动时显示第一项：this.AddMenu("名称", () => 创建界面);
             if (menus.Count > 0) Select(menus.Keys.First());
         }
