@@ -26,6 +26,7 @@ namespace MelveLor
             DataSynchronize.Instance.BeginAll();
             Closed += (s, e) => DataSynchronize.Instance.StopAll();
             // 菜单项按添加的顺序排列，启动时显示第一项：this.AddMenu("名称", () => 创建界面);
+            this.AddMenu("打印设置", () => new View.Print.PrintMain());
             if (menus.Count > 0) Select(menus.Keys.First());
         }
 

@@ -4,7 +4,6 @@ using MelveLor.View.Controls;
 using MelveLor.View.Counter;
 using MelveLor.View.Obvevik;
 using MelveLor.View.More.Synchronize;
-using LiveCharts;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -12,6 +11,7 @@ using System.Windows.Controls;
 using System.Printing;
 using System.Windows.Input;
 using MelveLor.View.Login;
+using ProductPanel = MelveLor.View.Counter.ProductPanel;
 
 namespace MelveLor.View.Print
 {
