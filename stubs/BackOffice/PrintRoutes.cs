@@ -1,5 +1,5 @@
 // Stand-in for the shop's back-office server: the routes of Selvania.DAL.PrintService (the printers
-// with their bound templates, the product categories each printer prints).
+// with their bound templates, saving a printer, the product categories each printer prints).
 using Newtonsoft.Json.Linq;
 using System.Linq;
 
@@ -17,6 +17,18 @@ namespace BackOffice
         private object GetPrinterAssociated(Request request)
         {
             return this.Table("printer_association").DeepClone();
+        }
+
+        /// <summary>
+        /// The printer takes the posted name, address, port and bound templates.
+        /// </summary>
+        [Route("api/Printer/UpdatePrinterModel")]
+        private object UpdatePrinterModel(Request request)
+        {
+            var model = request.Json;
+            var printer = this.Find("sv_catering_printer", "sv_printer_id", (long)model["sv_printer_id"], "打印机不存在");
+            foreach (var field in new[] { "sv_printer_name", "sv_printer_ip", "sv_printer_port", "sv_binding_template" }) printer[field] = model[field];
+            return null;
         }
 
         /// <summary>

@@ -107,5 +107,29 @@ namespace Selvania.DAL
 
             return result;
         }
+
+        /// <summary>
+        /// 保存打印机的名称、地址、端口与绑定的模板
+        /// </summary>
+        /// <returns></returns>
+        public static ResultInfo<bool> UpdatePrinterModel(string token, CateringKitchenPrinterModel model)
+        {
+            var result = new ResultInfo<bool>();
+
+            var url = "/api/Printer/UpdatePrinterModel?key=" + token;
+            var ret = new HttpHelper().HttpPost<CheckResult>(url, JsonConvert.SerializeObject(model));
+
+            if (!ret.IsSucc) { result.Msg = ret.Msg; return result; }
+            CheckResult checkRet = ret.Data;
+            if (!checkRet.succeed)
+            {
+                result.Msg = "保存打印机失败" + checkRet.ToErrorMsg();
+                return result;
+            }
+
+            result.IsSucc = result.Data = true;
+
+            return result;
+        }
     }
 }

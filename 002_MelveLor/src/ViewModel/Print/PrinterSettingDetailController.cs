@@ -2,6 +2,7 @@ using MelveLor.Command;
 using MelveLor.View.Controls;
 using MelveLor.View.Print;
 using Selvania.Common;
+using Selvania.DAL;
 using Selvania.Model;
 using System;
 using System.Collections.Generic;
@@ -13,7 +14,7 @@ using System.Windows.Threading;
 namespace MelveLor.ViewModel.Print
 {
     /// <summary>
-    /// 打印机详情控制器：名称、地址、端口与绑定的模板；保存到打印机（Global.Setting.PrinterModels 中的那一台），测试打印
+    /// 打印机详情控制器：名称、地址、端口与绑定的模板；保存到后台与本机的打印机，测试打印
     /// </summary>
     public sealed class PrinterSettingDetailController : ViewModelBase
     {
@@ -100,15 +101,39 @@ namespace MelveLor.ViewModel.Print
                 }, DispatcherPriority.Normal);
             }, ThreadPriority.Normal);
         }
-        // 保存：后台没有保存打印机的接口，存于本机内存中的打印机，下次同步打印机时以后台的为准
+        // 保存到后台，成功后改本机的打印机
         private void SaveExecute()
         {
-            printer.sv_printer_name = Name;
-            printer.sv_printer_ip = Ip;
-            printer.sv_printer_port = Port;
-            printer.sv_binding_template = string.Join(",", Templates.Where(q => (bool)q["IsSelected"]).Select(q => q["Code"]));
-            TextPrompt.Show(TipSucc, 1000);
-            Saved?.Invoke();
+            var model = new CateringKitchenPrinterModel
+            {
+                sv_printer_id = printer.sv_printer_id,
+                sv_printer_name = Name,
+                sv_printer_ip = Ip,
+                sv_printer_port = Port,
+                sv_binding_template = string.Join(",", Templates.Where(q => (bool)q["IsSelected"]).Select(q => q["Code"]))
+            };
+            var loading = new Loading();
+            loading.Show();
+            ThreadHelper.CreateThread(() =>
+            {
+                var result = PrintService.UpdatePrinterModel(Global.Setting.Token, model);
+                DispatcherHelper.Invoke(() =>
+                {
+                    if (loading.IsCancel) return;
+                    loading.Close();
+                    if (!result.IsSucc)
+                    {
+                        TextPrompt.Show(result.Msg, 1000);
+                        return;
+                    }
+                    printer.sv_printer_name = model.sv_printer_name;
+                    printer.sv_printer_ip = model.sv_printer_ip;
+                    printer.sv_printer_port = model.sv_printer_port;
+                    printer.sv_binding_template = model.sv_binding_template;
+                    TextPrompt.Show(TipSucc, 1000);
+                    Saved?.Invoke();
+                }, DispatcherPriority.Normal);
+            }, ThreadPriority.Normal);
         }
 
         #endregion
