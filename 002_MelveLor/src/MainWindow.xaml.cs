@@ -27,6 +27,7 @@ namespace MelveLor
             Closed += (s, e) => DataSynchronize.Instance.StopAll();
             View.SecondaryScreen.SecondaryScreenWindow.Open(this);
             // 菜单项按添加的顺序排列，启动时显示第一项：this.AddMenu("名称", () => 创建界面);
+            this.AddMenu("会员", () => new View.Member.MemberMain());
             if (menus.Count > 0) Select(menus.Keys.First());
         }
 

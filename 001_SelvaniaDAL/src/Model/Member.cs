@@ -183,10 +183,17 @@ namespace Selvania.Model
     }
 
     /// <summary>
-    /// 会员积分记录
+    /// 会员充值记录（一行）
     /// </summary>
     public class intellitop_up
     {
+        public DateTime sv_mrr_date { get; set; }
+
+        public decimal sv_mrr_money { get; set; }
+
+        public decimal sv_mrr_present { get; set; }
+
+        public string sv_mrr_payment { get; set; }
     }
 
     /// <summary>
@@ -194,6 +201,11 @@ namespace Selvania.Model
     /// </summary>
     public class sms_smslist
     {
+        public string sms_phone { get; set; }
+
+        public string sms_content { get; set; }
+
+        public DateTime sms_date { get; set; }
     }
 
     /// <summary>

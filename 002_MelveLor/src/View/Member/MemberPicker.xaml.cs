@@ -19,12 +19,9 @@ using Selvania.Common;
 using Selvania.DAL;
 using Selvania.Model;
 using Selvania.Model.Map;
-using MelveLor.Common;
 using MelveLor.View.Controls;
 using MelveLor.View.Keyboard;
 using MelveLor.View.Login;
-using MelveLor.View.Reception;
-using MelveLor.View.Smartphone;
 using MelveLor.ViewModel.Member;
 using MelveLor.View.More.Synchronize;
 
