@@ -1,5 +1,5 @@
 // Stand-in for the shop's back-office server: the routes of Selvania.DAL.ProductService (products,
-// categories, sold-out marks, order serials, placing an order on a table).
+// categories, adding either, sold-out marks, order serials, placing an order on a table).
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
@@ -54,6 +54,38 @@ namespace BackOffice
         {
             var rows = this.Table("sv_product_category").Where(q => (long)q["ParentId"] == request.Long("categoryId")).OrderBy(q => (int)q["Sort"]);
             return Page(rows, request.Int("pageIndex"), request.Int("pageSize"));
+        }
+
+        /// <summary>
+        /// Adds a category (under an existing first-level one when ParentId is set); answers it
+        /// with its new id.
+        /// </summary>
+        [Route("api/ProductCategory/AddCategory")]
+        private object AddCategory(Request request)
+        {
+            var category = request.Json;
+            var parentId = (long?)category["ParentId"] ?? 0;
+            if (parentId != 0) this.Find("sv_product_category", "OnlineId", parentId, "上级分类不存在");
+            return this.AddRow("sv_product_category", category).DeepClone();
+        }
+
+        /// <summary>
+        /// Adds a product, numbered after its id as the others are; answers it with its new id.
+        /// </summary>
+        [Route("api/Product/AddProduct")]
+        private object AddProduct(Request request)
+        {
+            var product = this.AddRow("sv_product", request.Json);
+            product["ProductNo"] = (10000 + (long)product["OnlineId"]).ToString();
+            return product.DeepClone();
+        }
+
+        private JObject AddRow(string table, JObject row)
+        {
+            row["OnlineId"] = this.NextId(table, "OnlineId");
+            row["UserId"] = this.Data["account"]["UserInfo"]["user_id"];
+            this.Table(table).Add(row);
+            return row;
         }
 
         [Route("api/Order/GetSerialNo")]

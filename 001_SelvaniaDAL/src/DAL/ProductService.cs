@@ -258,5 +258,56 @@ namespace Selvania.DAL
 
             return result;
         }
+
+        /// <summary>
+        /// 新增分类（ParentId 为 0 时为一级分类）
+        /// </summary>
+        /// <returns>新增的分类</returns>
+        public static ResultInfo<ProductCategory> AddCategory(string token, ProductCategory category)
+        {
+            return Add("/api/ProductCategory/AddCategory?key=" + token, category, "新增分类");
+        }
+
+        /// <summary>
+        /// 新增商品
+        /// </summary>
+        /// <returns>新增的商品</returns>
+        public static ResultInfo<Product> AddProduct(string token, Product product)
+        {
+            return Add("/api/Product/AddProduct?key=" + token, product, "新增商品");
+        }
+
+        /// <summary>
+        /// 提交新增的数据，应答为新增的数据（带后台的编号）
+        /// </summary>
+        private static ResultInfo<T> Add<T>(string url, T data, string name)
+        {
+            var result = new ResultInfo<T>();
+
+            try
+            {
+                var ret = new HttpHelper().HttpPost<CheckResult>(url, JsonConvert.SerializeObject(data));
+                if (!ret.IsSucc) { result.Msg = ret.Msg; return result; }
+
+                CheckResult checkRet = ret.Data;
+                if (!checkRet.succeed || checkRet.values == null)
+                {
+                    result.Msg = name + "失败" + checkRet.ToErrorMsg();
+                    return result;
+                }
+
+                result.Data = ((JObject)checkRet.values).ToObject<T>();
+                result.IsSucc = true;
+
+                return result;
+            }
+            catch (Exception ex)
+            {
+                AppLogger.Error(ex.Message, ex);
+                result.Msg = name + "期间，应用程序发生错误";
+            }
+
+            return result;
+        }
     }
 }

@@ -54,5 +54,17 @@ namespace MelveLor.Tests.DAL
             var table = CateringService.GetCashierRegionTableInfo(Key).Data.CateringTablePageList.Single(q => q.sv_table_id == 2);
             Assert.Equal((EnumTableUsingState.在审慎, 3), (table.sv_table_using_state, table.sv_table_use_number));
         }
+
+        [Fact]
+        public void A_new_category_and_a_new_product_are_listed_under_their_parents()
+        {
+            var category = ProductService.AddCategory(Key, new ProductCategory { Name = "凉菜", ParentId = 1, IsEnabled = true }).Data;
+            Assert.Equal("凉菜", ProductService.GetCategoryById(Key, 1, 1, 1000).Data.Single(q => q.OnlineId == category.OnlineId).Name);
+            Assert.Equal("新增分类失败：上级分类不存在", ProductService.AddCategory(Key, new ProductCategory { Name = "汤", ParentId = 99 }).Msg);
+
+            var product = ProductService.AddProduct(Key, new Product { Name = "拍黄瓜", UnitPrice = 12, CategoryIdOfFirst = 1, CategoryIdOfSecond = category.OnlineId }).Data;
+            var listed = ProductService.GetProductList(Key, 1, 10, 1, category.OnlineId).Data.Item2.Single();
+            Assert.Equal((product.OnlineId, "拍黄瓜", 12m), (listed.OnlineId, listed.Name, listed.UnitPrice));
+        }
     }
 }
