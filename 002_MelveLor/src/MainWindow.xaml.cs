@@ -27,6 +27,8 @@ namespace MelveLor
             Closed += (s, e) => DataSynchronize.Instance.StopAll();
             View.SecondaryScreen.SecondaryScreenWindow.Open(this);
             // 菜单项按添加的顺序排列，启动时显示第一项：this.AddMenu("名称", () => 创建界面);
+            this.AddMenu("餐台", () => View.Counter.DiningTable.Instance ?? new View.Counter.DiningTable());
+            if (!Global.Setting.IsDinner) this.AddMenu("点单", () => View.Counter.CounterMain.Instance);
             if (menus.Count > 0) Select(menus.Keys.First());
         }
 

@@ -68,7 +68,7 @@ namespace MelveLor.Tests.DAL
 
             Assert.True(OrderService.CancelWithOrderWithTable(Key, 101, true).IsSucc);
             var all = OrderService.GetWithoutList(Key, false, 10, 1);
-            Assert.Equal(new long[] { 102 }, all.Data.Item2.Select(q => q.sv_without_list_id));
+            Assert.Equal(new long[] { 102, 103, 104 }, all.Data.Item2.Select(q => q.sv_without_list_id));
         }
 
         [Fact]

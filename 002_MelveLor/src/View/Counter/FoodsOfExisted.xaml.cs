@@ -1,5 +1,4 @@
 using MelveLor.ViewModel.Counter;
-using MelveLor.Common.SoundHander;
 using Selvania.Model;
 using System.Windows;
 using System.Windows.Controls;

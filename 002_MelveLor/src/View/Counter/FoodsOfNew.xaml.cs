@@ -1,5 +1,4 @@
 using MelveLor.ViewModel.Counter;
-using MelveLor.Common.SoundHander;
 using System.Windows;
 using System.Windows.Controls;
 using Selvania.Model;

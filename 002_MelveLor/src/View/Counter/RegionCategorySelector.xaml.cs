@@ -1,6 +1,5 @@
 using Selvania.Common;
 using Selvania.Model;
-using MelveLor.Common;
 using MelveLor.View.Behaviors;
 using MelveLor.View.More;
 using MelveLor.View.More.Synchronize;

@@ -2,7 +2,6 @@ using Selvania.Common;
 using Selvania.DAL;
 using Selvania.Model;
 using MelveLor.View.Controls;
-using MelveLor.View.Counter._3;
 using MelveLor.View.Login;
 using MelveLor.ViewModel.Counter;
 using Newtonsoft.Json;

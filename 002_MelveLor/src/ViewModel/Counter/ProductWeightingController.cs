@@ -12,7 +12,6 @@ using MelveLor.View.Controls;
 using MelveLor.Command;
 using MelveLor.View.SecondaryScreen;
 using MelveLor.View.More.Synchronize;
-using Settle=Selvania.Model.Map.Settle;
 
 namespace MelveLor.ViewModel.Counter
 {
