@@ -1,3 +1,4 @@
+using MelveLor.ViewModel.Counter;
 using Selvania.Common;
 using Selvania.Model;
 using System.Collections.Generic;
@@ -101,6 +102,22 @@ namespace MelveLor.Tests.Model
             var sent = Assert.Single(data.prlist);
             Assert.Equal(new object[] { 1L, 3m, 2m }, new object[] { sent.product_id, sent.product_num, sent.product_price });
             Assert.Equal(3, order.Products.Count);
+        }
+
+        [Fact]
+        public void Opening_a_table_gives_its_held_order_or_a_new_order_for_the_table_and_a_reset_empties_the_cart()
+        {
+            var controller = new CounterMainController();
+            controller.LoadTable(new CateringTableModel { sv_table_id = 2, sv_table_name = "A02", sv_table_use_number = 3 });
+            Assert.Equal((2, "A02", 3, 0L), (controller.Order.TableId, controller.Order.TableName, controller.Order.PersonNum, controller.Order.WithoutListId));
+
+            var held = new without_list { sv_without_list_id = 101, sv_table_id = 1, prlist = new List<without_product> { new without_product { product_id = 1, product_num = 2, product_price = 2 } } };
+            controller.LoadTable(new CateringTableModel { sv_table_id = 1, without_list = held });
+            Assert.Equal((101L, rice), (controller.Order.WithoutListId, controller.Order.Products.Single().Product));
+
+            controller.Reset();
+            Assert.Null(controller.Table);
+            Assert.Empty(controller.Order.Products);
         }
     }
 }

@@ -11,6 +11,10 @@ namespace MelveLor.ViewModel.Order
         private PrinterTemplateData data;
         private bool isOpen;
 
+        private OrderFlyoutController()
+        {
+        }
+
         /// <summary>
         /// 单例
         /// </summary>
