@@ -1,3 +1,4 @@
+using MelveLor.View.Controls;
 using MelveLor.View.More.Synchronize;
 using Selvania.Common;
 using System;
@@ -24,7 +25,15 @@ namespace MelveLor
             InitializeComponent();
             Instance = this;
             DataSynchronize.Instance.BeginAll();
-            Closed += (s, e) => DataSynchronize.Instance.StopAll();
+            PublicResources.InitSocket();
+            WithoutReader.Instance.ReceivedCallback = (list, isNew) => View.Counter.DiningTable.Instance?.ReLoad();
+            WithoutReader.Instance.Start();
+            Closed += (s, e) =>
+            {
+                DataSynchronize.Instance.StopAll();
+                WithoutReader.Instance.Stop();
+                PublicResources.socket?.Close();
+            };
             View.SecondaryScreen.SecondaryScreenWindow.Open(this);
             // 菜单项按添加的顺序排列，启动时显示第一项：this.AddMenu("名称", () => 创建界面);
             this.AddMenu("餐台", () => View.Counter.DiningTable.Instance ?? new View.Counter.DiningTable());
