@@ -38,8 +38,10 @@ namespace MelveLor
             // 菜单项按添加的顺序排列，启动时显示第一项：this.AddMenu("名称", () => 创建界面);
             this.AddMenu("餐台", () => View.Counter.DiningTable.Instance ?? new View.Counter.DiningTable());
             if (!Global.Setting.IsDinner) this.AddMenu("点单", () => View.Counter.CounterMain.Instance);
+            this.AddMenu("沽清", () => new View.Obvevik.ObvevikMain());
             this.AddMenu("会员", () => new View.Member.MemberMain());
             this.AddMenu("打印设置", () => new View.Print.PrintMain());
+            this.AddMenu("标签打印", () => new View.Print.PrintLabel());
             if (menus.Count > 0) Select(menus.Keys.First());
         }
 

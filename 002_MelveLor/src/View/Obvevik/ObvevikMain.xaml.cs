@@ -14,7 +14,6 @@ using Selvania.Model;
 using MelveLor.View.Keyboard;
 using MelveLor.View.Counter;
 using Selvania.DAL;
-using MelveLor.View.Reception;
 using MelveLor.View.Login;
 using MelveLor.View.Controls;
 using System.Linq.Expressions;
