@@ -22,9 +22,9 @@ namespace MelveLor.Tests.Model
                 Products = { new Product { OnlineId = 1, Name = "凉拌黄瓜", CategoryIdOfFirst = 7 }, new Product { OnlineId = 2, Name = "宫保鸡丁", CategoryIdOfFirst = 8 } },
                 PrinterModels =
                 {
-                    new CateringKitchenPrinterModel { sv_printer_id = 1, sv_printer_ip = "10.0.0.1", sv_enabled = true },
-                    new CateringKitchenPrinterModel { sv_printer_id = 2, sv_printer_ip = "10.0.0.2", sv_enabled = true },
-                    new CateringKitchenPrinterModel { sv_printer_id = 3, sv_printer_ip = "10.0.0.3" }
+                    new CateringKitchenPrinterModel { sv_printer_id = 1, sv_printer_ip = "127.0.0.11", sv_enabled = true },
+                    new CateringKitchenPrinterModel { sv_printer_id = 2, sv_printer_ip = "127.0.0.12", sv_enabled = true },
+                    new CateringKitchenPrinterModel { sv_printer_id = 3, sv_printer_ip = "127.0.0.13" }
                 }
             };
         }
@@ -53,7 +53,7 @@ namespace MelveLor.Tests.Model
 
             var slips = order.ToPrinterTemplateDataGroupByPrintId();
             Assert.Equal(new[] { 1, 2 }, slips.Select(q => q.PrinterId));
-            Assert.Equal(new[] { "A01", "10.0.0.2" }, new[] { slips[0].TableNo, slips[1].PrinterIp });
+            Assert.Equal(new[] { "A01", "127.0.0.12" }, new[] { slips[0].TableNo, slips[1].PrinterIp });
             Assert.Equal(new[] { 3, 2 }, slips.Select(q => q.GoodsList.Count));
 
             order.Products[1].StatusOfCallUp = 0;
