@@ -32,7 +32,7 @@ namespace MelveLor.Tests
             this.Server.Dispose();
         }
 
-        protected static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

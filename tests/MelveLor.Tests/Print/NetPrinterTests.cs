@@ -2,10 +2,8 @@ using Selvania.Common;
 using Selvania.Model;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Xunit;
@@ -27,34 +25,21 @@ namespace MelveLor.Tests.Print
             Assert.True(Contains(bytes, Gb18030.GetBytes("宫保鸡丁")));
             Assert.Equal(new byte[] { 0x1D, 0x56, 0x00 }, bytes.Skip(bytes.Length - 3));
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var received = Task.Run(() =>
-            {
-                using (var client = listener.AcceptTcpClient())
-                using (var memory = new MemoryStream())
-                {
-                    client.GetStream().CopyTo(memory);
-                    return memory.ToArray();
-                }
-            });
-            var record = new PrintRecord { Code = "KitchenAll", Copies = 2, PrinterIp = "127.0.0.1", PrinterPort = ((IPEndPoint)listener.LocalEndpoint).Port };
+            var printer = new PrinterSocket();
+            var record = new PrintRecord { Code = "KitchenAll", Copies = 2, PrinterIp = "127.0.0.1", PrinterPort = printer.Port };
 
             NetPrinter.Instance.PrintThenRecord(record, bytes, true);
 
-            Assert.Same(received, await Task.WhenAny(received, Task.Delay(5000)));
-            listener.Stop();
-            Assert.Equal(bytes.Concat(bytes), await received);
+            Assert.Same(printer.Received, await Task.WhenAny(printer.Received, Task.Delay(5000)));
+            printer.Stop();
+            Assert.Equal(bytes.Concat(bytes), await printer.Received);
             Assert.Equal(2, Stored(record).Success);
         }
 
         [Fact]
         public void A_refused_connection_prints_nothing_and_records_the_copies_as_not_printed()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = BackOfficeTest.FreePort();
             var record = new PrintRecord { Code = "Guest", Copies = 1, PrinterIp = "127.0.0.1", PrinterPort = port };
 
             NetPrinter.Instance.PrintThenRecord(record, new byte[] { 0x1B, 0x40 }, true);

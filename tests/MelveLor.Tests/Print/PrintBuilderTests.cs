@@ -5,8 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -21,18 +19,8 @@ namespace MelveLor.Tests.Print
         public async Task A_kitchen_slip_goes_to_the_enabled_network_printers_bound_to_its_template_and_is_recorded()
         {
             File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData", "PrintRecord.json"));
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            string port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString(), refused = Refused().ToString();
-            var received = Task.Run(() =>
-            {
-                using (var client = listener.AcceptTcpClient())
-                using (var memory = new MemoryStream())
-                {
-                    client.GetStream().CopyTo(memory);
-                    return memory.ToArray();
-                }
-            });
+            var printer = new PrinterSocket();
+            string port = printer.Port.ToString(), refused = BackOfficeTest.FreePort().ToString();
             var on = new UserModuleConfigdetailModel { sv_user_config_code = "PrintMasterSwitchInTheKitchen", sv_detail_is_enable = true };
             Global.Setting = new Setting
             {
@@ -51,9 +39,9 @@ namespace MelveLor.Tests.Print
 
             new PrintBuilder { PrinterTemplateData = order.ToPrinterTemplateDataOfKitchen(), PrinterTemplateType = PrinterTemplateType.KitchenAll }.Print();
 
-            Assert.Same(received, await Task.WhenAny(received, Task.Delay(5000)));
-            listener.Stop();
-            Assert.Contains("宫保鸡丁", Encoding.GetEncoding("GB18030").GetString(await received));
+            Assert.Same(printer.Received, await Task.WhenAny(printer.Received, Task.Delay(5000)));
+            printer.Stop();
+            Assert.Contains("宫保鸡丁", Encoding.GetEncoding("GB18030").GetString(await printer.Received));
             var records = Records();
             for (int i = 0; i < 50 && !records.Any(q => q.PrintId == 904); i++, Thread.Sleep(100))
                 records = Records();
@@ -65,14 +53,6 @@ namespace MelveLor.Tests.Print
         private static CateringKitchenPrinterModel Printer(int id, string templates, string port, bool enabled, bool active)
         {
             return new CateringKitchenPrinterModel { sv_printer_id = id, sv_binding_template = templates, sv_printer_ip = "127.0.0.1", sv_printer_port = port, sv_print_count = 1, sv_enabled = enabled, sv_is_active = active };
-        }
-
-        private static int Refused()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            listener.Stop();
-            return ((IPEndPoint)listener.LocalEndpoint).Port;
         }
 
         private static List<PrintRecord> Records()
