@@ -36,7 +36,7 @@ namespace MelveLor
             };
             View.SecondaryScreen.SecondaryScreenWindow.Open(this);
             // 菜单项按添加的顺序排列，启动时显示第一项：this.AddMenu("名称", () => 创建界面);
-            this.AddMenu("餐台", () => View.Counter.DiningTable.Instance ?? new View.Counter.DiningTable());
+            this.AddMenu("餐台", () => new View.Counter.DiningTable());
             if (!Global.Setting.IsDinner) this.AddMenu("点单", () => View.Counter.CounterMain.Instance);
             this.AddMenu("沽清", () => new View.Obvevik.ObvevikMain());
             this.AddMenu("会员", () => new View.Member.MemberMain());
