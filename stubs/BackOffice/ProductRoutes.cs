@@ -21,7 +21,12 @@ namespace BackOffice
                 && (second <= 0 || (long)q["CategoryIdOfSecond"] == second)
                 && (terms.Length == 0 || terms.Any(t => ((string)q["Name"]).Contains(t) || (string)q["ProductNo"] == t || (string)q["BarCode"] == t)
                     || !string.IsNullOrEmpty(code) && (string)q["ProductNo"] == code));
-            return Page(rows, request.Int("pageIndex"), request.Int("pageSize"));
+            var page = Page(rows, request.Int("pageIndex"), request.Int("pageSize"));
+            // A dish found by a store code comes back with the scanned code as its barcode, which
+            // carries the weight.
+            foreach (var row in ((JArray)page.Item1).Where(q => !string.IsNullOrEmpty(code) && (string)q["ProductNo"] == code))
+                row["BarCode"] = request["search"];
+            return page;
         }
 
         [Route("api/Product/GetSelectList")]
@@ -112,7 +117,11 @@ namespace BackOffice
             if (order == null)
             {
                 order = posted;
-                order["sv_without_list_id"] = this.NextId("without_list", "sv_without_list_id");
+                // Held-order ids come from a counter that never goes down, so a deleted order's
+                // id is not used again.
+                var nextId = (long)this.Data["without_list_id"] + 1;
+                this.Data["without_list_id"] = nextId;
+                order["sv_without_list_id"] = nextId;
                 order["sv_table_name"] = table["sv_table_name"];
                 table["sv_table_use_number"] = order["sv_person_num"];
                 this.Table("without_list").Add(order);
@@ -126,6 +135,10 @@ namespace BackOffice
                 dish["sv_without_product_id"] = this.NextId("without_product", "sv_without_product_id");
                 dish["sv_without_list_id"] = order["sv_without_list_id"];
                 this.Table("without_product").Add(dish.DeepClone());
+                // A dish marked sold-out has its remaining count lowered by the quantity ordered.
+                var product = this.Table("sv_product").Children<JObject>().FirstOrDefault(q => (long)q["OnlineId"] == (long)dish["product_id"]);
+                if (product != null && (bool)product["IsObvevik"])
+                    product["QuantityOfObvevik"] = (decimal)product["QuantityOfObvevik"] - (decimal)dish["product_num"];
             }
             this.RefreshTableState((long)table["sv_table_id"]);
             return (string)posted["everyday_serialnumber"] ?? (string)order["everyday_serialnumber"];

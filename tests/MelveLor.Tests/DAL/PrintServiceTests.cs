@@ -14,7 +14,7 @@ namespace MelveLor.Tests.DAL
             var printers = PrintService.GetPrinterModels(Key).Data;
             Assert.All(printers, q => Assert.Equal("127.0.0.1", q.sv_printer_ip));
             Assert.Contains("Custome_Kitchen_MakeOrder", printers.Single(q => q.sv_printer_id == 2).sv_binding_template.Split(','));
-            Assert.Equal("11,12", PrintService.GetPrinterAssociated(Key).Data.Single().CategoryIdJson);
+            Assert.Equal("1", PrintService.GetPrinterAssociated(Key).Data.Single().CategoryIdJson);
 
             var categories = new List<RapidSetProcutCategoryModel> { new RapidSetProcutCategoryModel { ProcutCategoryId = 21 }, new RapidSetProcutCategoryModel { ProcutCategoryId = 31 } };
             Assert.True(PrintService.RapidSetProcut(Key, new RapidSetProcutModel { sv_printer_id = 1, user_id = "10001", ProcutCategoryList = categories }).IsSucc);

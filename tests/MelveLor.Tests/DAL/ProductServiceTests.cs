@@ -19,7 +19,8 @@ namespace MelveLor.Tests.DAL
             Assert.Equal(new long[] { 4, 6 }, page.Data.Item2.Select(q => q.OnlineId));
             Assert.Equal(new long[] { 4, 6 }, ProductService.GetProductList(Key, 1, 10, 1, 12).Data.Item2.Select(q => q.OnlineId));
             Assert.Equal(new long[] { 3, 5 }, ProductService.GetProductList(Key, 1, 10, search: "米饭;6900000000059").Data.Item2.Select(q => q.OnlineId));
-            Assert.Equal(6, ProductService.GetProductList(Key, 1, 10, search: "2820001012345", code: "20001").Data.Item2.Single().OnlineId);
+            var weighed = ProductService.GetProductList(Key, 1, 10, search: "2820001012345", code: "20001").Data.Item2.Single();
+            Assert.Equal((6L, "2820001012345"), (weighed.OnlineId, weighed.BarCode));
         }
 
         [Fact]
@@ -36,21 +37,23 @@ namespace MelveLor.Tests.DAL
         }
 
         [Fact]
-        public void A_placed_order_is_held_on_its_table_and_a_second_one_adds_its_dishes()
+        public void A_placed_order_is_held_on_its_table_under_a_new_id_a_second_one_adds_its_dishes_and_sold_out_counts_go_down()
         {
+            Assert.True(CateringService.OperateCateringTableByOperateType(Key, new OperateCateringTableModel { OperateTableId = 6, OperateType = EnumOperateCateringTable.清台 }).IsSucc);
             var serial = ProductService.GetSerialNo(Key).Data;
             Assert.Equal("0005", serial);
             var order = new without_list { sv_table_id = 2, sv_person_num = 3, everyday_serialnumber = serial, sv_order_total_money = 28, prlist = new List<without_product> { new without_product { product_id = 1, product_num = 1, product_price = 28 } } };
             Assert.Equal(serial, ProductService.PlaceOrder(Key, order).Data);
 
             order.everyday_serialnumber = ProductService.GetSerialNo(Key).Data;
-            order.sv_order_total_money = 10;
-            order.prlist[0] = new without_product { product_id = 3, product_num = 2, product_price = 5 };
+            order.sv_order_total_money = 72;
+            order.prlist[0] = new without_product { product_id = 4, product_num = 1.5m, product_price = 48 };
             Assert.Equal("0006", ProductService.PlaceOrder(Key, order).Data);
 
             var held = OrderService.GetGuandanmModelByTableId(Key, 2, 0).Data;
-            Assert.Equal((serial, 38m), (held.everyday_serialnumber, held.sv_order_total_money));
-            Assert.Equal(new long[] { 1, 3 }, held.prlist.Select(q => q.product_id));
+            Assert.Equal((105L, serial, 100m), (held.sv_without_list_id, held.everyday_serialnumber, held.sv_order_total_money));
+            Assert.Equal(new long[] { 1, 4 }, held.prlist.Select(q => q.product_id));
+            Assert.Equal(0.5m, ProductService.GetSelectList(Key).Data.Single().QuantityOfObvevik);
             var table = CateringService.GetCashierRegionTableInfo(Key).Data.CateringTablePageList.Single(q => q.sv_table_id == 2);
             Assert.Equal((EnumTableUsingState.在审慎, 3), (table.sv_table_using_state, table.sv_table_use_number));
         }

@@ -83,7 +83,7 @@ namespace MelveLor.Tests.Synchronize
             using (var db = new DataBase())
             {
                 var rows = db.Set<PrinterAssociation>().OrderBy(q => q.OfflineId).ToList();
-                Assert.Equal(new[] { "1 10001 11,12", "3 other ", "4 10001 21" }, rows.Select(q => q.OfflineId + " " + q.UserId + " " + q.CategoryIdJson));
+                Assert.Equal(new[] { "1 10001 1", "3 other ", "4 10001 21" }, rows.Select(q => q.OfflineId + " " + q.UserId + " " + q.CategoryIdJson));
                 Assert.Equal(1, rows[0].OnlineId);
                 Assert.Equal("PrinterAssociation", db.Set<SyncRecord>().Single(q => q.UserId == "10001").TableName);
             }
