@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Selvania.Common;
+using Selvania.DAL;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -129,12 +130,25 @@ namespace Selvania.Model
         }
 
         /// <summary>
-        /// 点单的菜品：按售价、折扣计价；套餐的各分组中的商品取自缓存（未缓存的略过）
+        /// 点单的菜品：按售价、折扣计价；套餐的各分组中的商品取自缓存，未缓存的先从后台获取并缓存（获取失败的略过）
         /// </summary>
         public SettleOfProduct ToSettleOfProduct(decimal quantity, decimal discount)
         {
             var product = new SettleOfProduct { Product = this, QuantityOfBuy = quantity, Discount = discount, UnitPriceOfOriginal = this.UnitPrice, MinimumPrice = this.MinimumPrice };
-            foreach (var group in this.ProductType == 2 && this.PackageGroups != null ? this.PackageGroups : new List<PackageGroup>())
+            var groups = this.ProductType == 2 && this.PackageGroups != null ? this.PackageGroups : new List<PackageGroup>();
+            var missing = groups.SelectMany(q => q.Items).Select(q => q.ProductId).Where(id => Global.Setting.Products.All(q => q.OnlineId != id)).Distinct().ToList();
+            for (int pageIndex = 1; missing.Count > 0; pageIndex++)
+            {
+                var page = ProductService.GetProductList(Global.Setting.Token, pageIndex, 1000);
+                if (!page.IsSucc)
+                    break;
+                var found = page.Data.Item2.Where(q => missing.Contains(q.OnlineId)).ToList();
+                Global.Setting.Products.AddRange(found);
+                missing.RemoveAll(id => found.Any(q => q.OnlineId == id));
+                if (pageIndex * 1000 >= page.Data.Item1)
+                    break;
+            }
+            foreach (var group in groups)
             {
                 var productGroup = new PackageProductGroup { Type = group.Type, SelectedCount = group.SelectedCount };
                 foreach (var item in group.Items)

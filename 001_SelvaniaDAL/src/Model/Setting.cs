@@ -9,6 +9,7 @@ namespace Selvania.Model
     public class Setting : PropertyChangedBase
     {
         private bool withoutImage;
+        private Dictionary<long, decimal> productsOfShopping = new Dictionary<long, decimal>();
 
         /// <summary>
         /// 调用后台接口的凭证
@@ -56,9 +57,13 @@ namespace Selvania.Model
         public List<ProductCategory> ProductCategories { get; set; } = new List<ProductCategory>();
 
         /// <summary>
-        /// 购物车中各商品（OnlineId）的数量
+        /// 购物车中各商品（OnlineId）的数量：点单的新菜，变化时通知
         /// </summary>
-        public Dictionary<long, decimal> ProductsOfShopping { get; set; } = new Dictionary<long, decimal>();
+        public Dictionary<long, decimal> ProductsOfShopping
+        {
+            get { return productsOfShopping; }
+            set { Set(ref productsOfShopping, value); }
+        }
 
         public List<Member> Members { get; set; } = new List<Member>();
 

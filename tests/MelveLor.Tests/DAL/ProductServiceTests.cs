@@ -1,3 +1,4 @@
+using Selvania.Common;
 using Selvania.DAL;
 using Selvania.Model;
 using System.Collections.Generic;
@@ -56,6 +57,19 @@ namespace MelveLor.Tests.DAL
             Assert.Equal(0.5m, ProductService.GetSelectList(Key).Data.Single().QuantityOfObvevik);
             var table = CateringService.GetCashierRegionTableInfo(Key).Data.CateringTablePageList.Single(q => q.sv_table_id == 2);
             Assert.Equal((EnumTableUsingState.在审慎, 3), (table.sv_table_using_state, table.sv_table_use_number));
+        }
+
+        [Fact]
+        public void A_set_meal_fetches_and_caches_the_dishes_not_cached_yet()
+        {
+            var meal = ProductService.GetProductList(Key, 1, 10, search: "双人套餐").Data.Item2.Single();
+            var chicken = ProductService.GetProductList(Key, 1, 10, search: "宫保鸡丁").Data.Item2.Single();
+            Global.Setting = new Setting { Token = Key, Products = { chicken, meal } };
+
+            var line = meal.ToSettleOfProduct(1, 1);
+            Assert.Equal(new long[] { 1, 3, 2, 5 }, line.PackageProductGroups.SelectMany(q => q.PackageProducts).Select(q => q.Product.OnlineId));
+            Assert.Same(chicken, line.PackageProductGroups[0].PackageProducts[0].Product);
+            Assert.Equal(new long[] { 1, 7, 2, 3, 5 }, Global.Setting.Products.Select(q => q.OnlineId));
         }
 
         [Fact]

@@ -47,7 +47,7 @@ namespace MelveLor.Tests.Model
                 PackageGroups = new List<PackageGroup>
                 {
                     new PackageGroup { Items = { new PackageItem { ProductId = 2, Quantity = 1, IsRequired = true }, new PackageItem { ProductId = 1, Quantity = 2, IsRequired = true } } },
-                    new PackageGroup { Type = 1, SelectedCount = 1, Items = { new PackageItem { ProductId = 3, Quantity = 1 }, new PackageItem { ProductId = 99, Quantity = 1 } } }
+                    new PackageGroup { Type = 1, SelectedCount = 1, Items = { new PackageItem { ProductId = 3, Quantity = 1 } } }
                 }
             };
             var line = meal.ToSettleOfProduct(2, 0.9m);
@@ -105,7 +105,7 @@ namespace MelveLor.Tests.Model
         }
 
         [Fact]
-        public void Opening_a_table_gives_its_held_order_or_a_new_order_for_the_table_and_a_reset_empties_the_cart()
+        public void Opening_a_table_gives_its_held_order_or_a_new_order_for_the_table_the_new_dishes_are_counted_by_product_and_a_reset_empties_the_cart()
         {
             var controller = new CounterMainController();
             controller.LoadTable(new CateringTableModel { sv_table_id = 2, sv_table_name = "A02", sv_table_use_number = 3 });
@@ -115,9 +115,18 @@ namespace MelveLor.Tests.Model
             controller.LoadTable(new CateringTableModel { sv_table_id = 1, without_list = held });
             Assert.Equal((101L, rice), (controller.Order.WithoutListId, controller.Order.Products.Single().Product));
 
+            // CounterMain adds each dish as a new line; a line already on the held order is not counted.
+            foreach (var line in new[] { chicken.ToSettleOfProduct(2, 1), chicken.ToSettleOfProduct(1, 1), rice.ToSettleOfProduct(1.5m, 1) })
+            {
+                line.IsNew = true;
+                controller.Order.Products.Add(line);
+            }
+            Assert.Equal(new Dictionary<long, decimal> { { 2, 3m }, { 1, 1.5m } }, Global.Setting.ProductsOfShopping);
+
             controller.Reset();
             Assert.Null(controller.Table);
             Assert.Empty(controller.Order.Products);
+            Assert.Empty(Global.Setting.ProductsOfShopping);
         }
     }
 }

@@ -351,6 +351,7 @@ namespace MelveLor.View.Counter {
             else {
                 exist.QuantityOfBuy += product.QuantityOfBuy;
                 exist.CalculatePrice();
+                this.controller.UpdateShopping();
             }
         }
 

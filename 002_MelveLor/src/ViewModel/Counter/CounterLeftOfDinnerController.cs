@@ -243,6 +243,7 @@ namespace MelveLor.ViewModel.Counter
             this.Table = null;
             this.ClearProducts();
             this.CountInShopping = 0;
+            this.Status = 0;
         }
 
         /// <summary>
@@ -267,6 +268,9 @@ namespace MelveLor.ViewModel.Counter
                         case EnumTableUsingState.在审慎:
                             this.Status = this.Order.IsAddNew ? 4 : 3;
                             break;
+                        default:
+                            this.Status = 0;
+                            break;
                     }
                 }
             })});
@@ -290,6 +294,9 @@ namespace MelveLor.ViewModel.Counter
                     break;
                 case 4:
                     this.Operations = new ObservableCollection<string>() { "取消加菜" };
+                    break;
+                default:
+                    this.Operations = new ObservableCollection<string>();
                     break;
             }
         }
@@ -425,7 +432,10 @@ namespace MelveLor.ViewModel.Counter
                             TextPrompt.Show(result.Msg, 1000);
                         }
                         else
+                        {
                             this.Table.sv_table_use_number = val;
+                            this.Order.PersonNum = val;
+                        }
                     }));
                 }
             }));

@@ -162,6 +162,7 @@ namespace MelveLor.ViewModel.Counter
                     , this.Order.Item1.sv_without_list_id, this.element.Table.sv_table_id, table.sv_table_id);
                 DispatcherHelper.Invoke(() =>
                 {
+                    loading.Close();
                     // After the loading dialog is cancelled, there is no prompt and no slip, and
                     // this dialog stays open.
                     if (loading.IsCancel)

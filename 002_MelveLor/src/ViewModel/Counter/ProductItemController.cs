@@ -58,8 +58,10 @@ namespace MelveLor.ViewModel.Counter
                 // The old product is unhooked before the field changes and the new one is hooked
                 // after. This keeps exactly one subscription, on the current product only.
                 if (product != null) product.PropertyChanged -= OnProductChanged;
+                Global.Setting.PropertyChanged -= OnSettingChanged;
                 Set(ref product, value, q => q.Product);
                 if (product != null) product.PropertyChanged += OnProductChanged;
+                if (product != null) Global.Setting.PropertyChanged += OnSettingChanged;
             }
         }
         /// <summary>
@@ -161,6 +163,7 @@ namespace MelveLor.ViewModel.Counter
             // refreshing a tile that is gone.
             if (Product != null)
                 Product.PropertyChanged -= OnProductChanged;
+            Global.Setting.PropertyChanged -= OnSettingChanged;
         }
 
         /// <summary>
@@ -171,6 +174,15 @@ namespace MelveLor.ViewModel.Counter
         void OnProductChanged(object sender, PropertyChangedEventArgs e)
         {
             UpdateDelay();
+        }
+
+        /// <summary>
+        /// 购物车变化时刷新沽清剩余数量
+        /// </summary>
+        void OnSettingChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Setting.ProductsOfShopping))
+                SetSoldOut();
         }
 
         #region UpdateView
