@@ -279,14 +279,14 @@ namespace Selvania.Model
         #region 模板的存取
 
         /// <summary>
-        /// 模板存为程序目录 AppData\Template 下的“类型名.json”
+        /// 模板存为程序目录 AppData\Template 下的“名称.json”：名称为 GetName 的显示名称，同名的类型（同一种单）共用一个模板
         /// </summary>
         internal static ResultInfo<bool> SaveTemplate(object page, PrinterTemplateType type)
         {
             try
             {
                 Directory.CreateDirectory(folder);
-                File.WriteAllText(Path.Combine(folder, type + ".json"), JsonConvert.SerializeObject(page));
+                File.WriteAllText(Path.Combine(folder, type.GetName() + ".json"), JsonConvert.SerializeObject(page));
                 return new ResultInfo<bool> { IsSucc = true, Data = true };
             }
             catch (Exception ex)
@@ -298,7 +298,7 @@ namespace Selvania.Model
 
         private static T LoadTemplate<T>(PrinterTemplateType type) where T : class
         {
-            var path = Path.Combine(folder, type + ".json");
+            var path = Path.Combine(folder, type.GetName() + ".json");
             return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(path)) : null;
         }
 

@@ -87,6 +87,7 @@ namespace Selvania.Model
         [Description("商品标签")]
         Label,
         换台单,
+        [Description("结账单")]
         账单,
         账单A4,
         宾客单,

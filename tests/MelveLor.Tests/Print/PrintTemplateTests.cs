@@ -42,8 +42,9 @@ namespace MelveLor.Tests.Print
         }
 
         [Fact]
-        public void A_saved_template_lays_out_later_slips_of_its_type_with_their_own_data_unless_the_default_is_asked_for()
+        public void A_template_saved_in_the_editor_lays_out_later_slips_of_its_name_with_their_own_data_unless_the_default_is_asked_for()
         {
+            // The editor saves 宾客单; the till prints the guest slip as Custome_Blade_CheckingListTemplate.
             var type = PrinterTemplateType.宾客单;
             var page = Guest().ToTemplate(type, true);
             page.Blocks.Single(q => q.Key == "Cashier").IsHidden = true;
@@ -57,15 +58,16 @@ namespace MelveLor.Tests.Print
                 data.Coupon = 0;
                 data.GoodsList[0].Name = "鱼香肉丝";
 
-                var saved = data.ToTemplate(type);
+                var saved = data.ToTemplate(PrinterTemplateType.Custome_Blade_CheckingListTemplate);
                 Assert.Equal(new[] { "小店", "宾客单", "桌号：B2", "单号：0021", "原价合计：56.00", "实收：50.00", "谢谢惠顾" }, Texts(saved));
                 Assert.False(saved.Blocks.Single(q => q.Key == "Title").Inlines[0].DoubleSize);
                 Assert.Equal("鱼香肉丝", saved.Blocks.Single(q => q.Key == "GoodsList").Rows.Single()[0]);
                 Assert.DoesNotContain("谢谢惠顾", Texts(data.ToTemplate(type, true)));
+                Assert.DoesNotContain("谢谢惠顾", Texts(data.ToTemplate(PrinterTemplateType.RP80)));
             }
             finally
             {
-                File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData", "Template", type + ".json"));
+                File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData", "Template", type.GetName() + ".json"));
             }
         }
 

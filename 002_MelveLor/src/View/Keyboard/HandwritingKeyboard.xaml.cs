@@ -15,6 +15,8 @@ namespace MelveLor.View.Keyboard
             InitializeComponent();
             controller = new HandwritingKeyboardController(this);
             this.DataContext = controller;
+            // 每收一笔就重新识别全部笔画
+            this.ink.StrokeCollected += (a, b) => controller.Recognize(this.ink.Strokes);
         }
 
         /// <summary>

@@ -36,9 +36,11 @@ namespace MelveLor.ViewModel.Print
         #region  模板
 
         /// <summary>
-        /// 小票模板（模板编辑所用的类型）
+        /// 小票模板（模板编辑所用的类型）：模板按名称存取，每个名称列一次；中文的类型之后是厨房打印的各单
         /// </summary>
-        public List<PrinterTemplateType> FrontTemplates { get; } = Enum.GetValues(typeof(PrinterTemplateType)).Cast<PrinterTemplateType>().Where(q => q >= PrinterTemplateType.换台单).ToList();
+        public List<PrinterTemplateType> FrontTemplates { get; } = Enum.GetValues(typeof(PrinterTemplateType)).Cast<PrinterTemplateType>()
+            .Where(q => q >= PrinterTemplateType.换台单 || q.ToString().Contains("Kitchen")).OrderBy(q => q < PrinterTemplateType.换台单)
+            .GroupBy(q => q.GetName()).Select(q => q.First()).ToList();
 
         /// <summary>
         /// 标签模板
