@@ -52,7 +52,7 @@ namespace Selvania.Common {
         public static Boolean RemoveRunWhenApplicationIdle(String name) {
             // name must not be null.
             int hashCode = name.GetHashCode();
-            return delayQueue.Remove(hashCode);
+            lock (delayQueue) { return delayQueue.Remove(hashCode); }
         }
         #endregion
 

@@ -56,13 +56,16 @@ namespace Update {
         /// <summary>
         /// Returns before the copy finishes. Each chunk is read with BeginRead, and the next read
         /// starts from the completion of the previous one. callback gets (true, fraction copied)
-        /// after each chunk, or (false, 0) if the synchronous part throws.
+        /// after each chunk, or (false, 0) once the copy fails. Both streams are closed before the
+        /// last report.
         /// </summary>
         public static void CopyToAsync(FileInfo s_file, FileInfo t_file, Action<Tuple<bool, double>> callback) {
+            FileStream s_stream = null;
+            FileStream t_stream = null;
             try {
                 int buff_size = 4096;
-                FileStream s_stream = s_file.OpenRead();
-                FileStream t_stream = t_file.Create();
+                s_stream = s_file.OpenRead();
+                t_stream = t_file.Create();
                 int total_length = (int)s_stream.Length;
                 int read_length = 0;
 
@@ -78,7 +81,7 @@ namespace Update {
                 Action cycle = null;
                 cycle = () => {
                     // The loop ends when every byte has been read. The final chunk has already
-                    // reported progress 1 by this point.
+                    // closed the streams and reported progress 1 by this point.
                     int m_count = total_length - read_length;
                     if (m_count == 0) {
                         s_stream.Close();
@@ -89,8 +92,20 @@ namespace Update {
                     // as 4096, 4096 and 1808, reporting 0.4096, 0.8192 and 1.
                     byte[] buff = new byte[Math.Min(buff_size, m_count)];
                     s_stream.BeginRead(buff, 0, buff.Length, new AsyncCallback((ar) => {
-                        read_length += s_stream.EndRead(ar);
-                        t_stream.Write(buff, 0, buff.Length);
+                        try {
+                            int count = s_stream.EndRead(ar);
+                            read_length += count;
+                            t_stream.Write(buff, 0, count);
+                            if (read_length == total_length) {
+                                s_stream.Close();
+                                t_stream.Close();
+                            }
+                        } catch {
+                            s_stream.Close();
+                            t_stream.Close();
+                            callback(new Tuple<bool, double>(false, 0));
+                            return;
+                        }
                         var progress = (double)read_length / (double)total_length;
                         callback(new Tuple<bool, double>(true, progress));
                         cycle();
@@ -98,6 +113,8 @@ namespace Update {
                 };
                 cycle();
             } catch {
+                s_stream?.Close();
+                t_stream?.Close();
                 callback(new Tuple<bool, double>(false, 0));
             }
         }

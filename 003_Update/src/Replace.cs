@@ -70,7 +70,7 @@ namespace Update {
 
         private void Start() {
             // The runas verb with shell execute asks for elevation. Declining the prompt makes
-            // Start throw.
+            // Start throw, and the updater then just closes.
             var process = new Process() {
                 EnableRaisingEvents = true,
                 StartInfo = new ProcessStartInfo() {
@@ -79,7 +79,9 @@ namespace Update {
                     Verb = "runas",
                 },
             };
-            process.Start();
+            try {
+                process.Start();
+            } catch (System.ComponentModel.Win32Exception) { }
             // Closing the main window ends the process because ShutdownMode is OnMainWindowClose.
             this.Close();
         }
@@ -100,8 +102,8 @@ namespace Update {
 
             var target = new DirectoryInfo(folder_backup);
             var source = new DirectoryInfo(folder_update);
-            /// 备份文件
-            this.CopyTo(source, target);
+            /// 备份文件: the program's files that the package replaces
+            this.CopyTo(source, target, new DirectoryInfo(Environment.CurrentDirectory));
             this.Update();
         }
 
@@ -128,18 +130,25 @@ namespace Update {
             }));
         }
 
-        private void CopyTo(DirectoryInfo s_dir, DirectoryInfo t_dir) {
+        /// <summary>
+        /// Copies each file under s_dir to the same relative path under t_dir, and returns once the
+        /// last copy has finished. With o_dir, the file copied is the one at that relative path under
+        /// o_dir, where one exists.
+        /// </summary>
+        private void CopyTo(DirectoryInfo s_dir, DirectoryInfo t_dir, DirectoryInfo o_dir = null) {
             foreach (var fi in s_dir.GetFiles()) {
                 // Swaps the source root for the target root. For example, "C:\App\Update\a.dll"
                 // becomes "C:\App\a.dll".
                 var t_file = fi.FullName.Replace(s_dir.FullName, t_dir.FullName);
+                var o_file = o_dir == null ? fi : new FileInfo(fi.FullName.Replace(s_dir.FullName, o_dir.FullName));
+                if (!o_file.Exists) { continue; }
                 // Blocks this worker until the previous file's copy releases the lock, so files
                 // are copied one after another.
                 SpinWait.SpinUntil(() => {
                     return Interlocked.Exchange(ref locker, 1) == 0;
                 });
                 /// 异步递归
-                FileHelper.CopyToAsync(fi, new FileInfo(t_file), (tuple) => {
+                FileHelper.CopyToAsync(o_file, new FileInfo(t_file), (tuple) => {
                     if (tuple.Item1 == false) {
                         Interlocked.Exchange(ref locker, 0);
                         return;
@@ -155,7 +164,7 @@ namespace Update {
                     delegateInfo.Name = "更新进度条";
                     // Shows the path relative to the current directory, for example
                     // "\Update\a.dll".
-                    delegateInfo.Args = new object[] { tuple.Item2, fi.FullName.Substring(Environment.CurrentDirectory.Length) };
+                    delegateInfo.Args = new object[] { tuple.Item2, o_file.FullName.Substring(Environment.CurrentDirectory.Length) };
                     delegateInfo.Task = new Action<double, string>((val, name) => {
                         this.progress_bar.Value = val;
                         this.run_path.Text = name;
@@ -167,8 +176,9 @@ namespace Update {
             foreach (var di in s_dir.GetDirectories()) {
                 var t_subdir = di.FullName.Replace(s_dir.FullName, t_dir.FullName);
                 Directory.CreateDirectory(t_subdir);
-                this.CopyTo(di, new DirectoryInfo(t_subdir));
+                this.CopyTo(di, new DirectoryInfo(t_subdir), o_dir == null ? null : new DirectoryInfo(di.FullName.Replace(s_dir.FullName, o_dir.FullName)));
             }
+            SpinWait.SpinUntil(() => Volatile.Read(ref locker) == 0);
         }
 
         private void Restore(object state) {

@@ -31,7 +31,6 @@ namespace MelveLor.Tests.Update {
                 });
                 Assert.True(done.Wait(10000));
             }
-            Thread.Sleep(100); // the last chunk closes the streams after its report
             return reports;
         }
 
@@ -58,6 +57,22 @@ namespace MelveLor.Tests.Update {
             Assert.All(reports, r => Assert.True(r.Item1));
             Assert.Equal(new[] { 0.4096, 0.8192, 1.0 }, reports.Select(r => r.Item2).ToArray());
             Assert.Equal(bytes, File.ReadAllBytes(target.FullName));
+        }
+
+        [Fact]
+        public void CopyToAsync_has_written_and_closed_the_whole_target_when_it_reports_one() {
+            var bytes = Enumerable.Range(0, 10000).Select(i => (byte)(i % 251)).ToArray();
+            var target = new FileInfo(Path.Combine(this.dir.FullName, "dst.bin"));
+            byte[] seen = null;
+            using (var done = new ManualResetEventSlim()) {
+                FileHelper.CopyToAsync(this.Write("src.bin", bytes), target, r => {
+                    if (r.Item2 < 1) { return; }
+                    try { seen = File.ReadAllBytes(target.FullName); } catch (IOException) { }
+                    done.Set();
+                });
+                Assert.True(done.Wait(10000));
+            }
+            Assert.Equal(bytes, seen);
         }
 
         [Fact]
