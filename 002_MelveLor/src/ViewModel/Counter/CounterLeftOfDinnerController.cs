@@ -253,6 +253,8 @@ namespace MelveLor.ViewModel.Counter
         {
             DispatcherHelper.RunWhenApplicationIdle(new DelegateInfo { Name = "更新视图" + this.GetHashCode(), Task = new Action(() =>
             {
+                if (this.Order == null)
+                    return;
                 IEnumerable<SettleOfProduct> shoppings = this.Order.Products.Where(q => q.Product.OnlineId != 0);
                 this.CountInShopping = shoppings.Count();
                 int countOfNew = shoppings.Where(q => q.IsNew).Count();

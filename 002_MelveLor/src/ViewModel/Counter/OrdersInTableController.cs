@@ -145,6 +145,10 @@ namespace MelveLor.ViewModel.Counter
                 // The entry is replaced in place, so the order keeps its position in the bound
                 // list.
                 var idx = this.Orders.IndexOf(tuple.Item2);
+                // The entry is gone when an earlier load already replaced it or the list was
+                // reloaded.
+                if (idx < 0)
+                    return;
                 this.Orders[idx] = order;
                 this.Order = order;
                 OrderFlyoutController.Instance.Data = this.Order.Item2;

@@ -331,6 +331,8 @@ namespace MelveLor.ViewModel.Counter
 
             if (Weight <= 0)
             {
+                //新加的商品重量为0时确定即删除
+                if (Weight == 0 && addedProduct == product_source) return true;
                 TextPrompt.Show("重量必须大于0！");
                 return false;
             }

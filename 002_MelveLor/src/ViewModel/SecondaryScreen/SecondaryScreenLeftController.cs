@@ -113,7 +113,9 @@ namespace MelveLor.ViewModel.SecondaryScreen
                 Task = new Action(() =>
                 {
                     // This runs at idle and reads Order as it is then. Only lines whose product
-                    // has a non-zero OnlineId are counted.
+                    // has a non-zero OnlineId are counted. After Reset there is no order and the
+                    // count stays 0.
+                    if (Order == null) return;
                     var list = Order.Products.Where(q => q.Product.OnlineId != 0);
                     CountInShopping = list.Count();
                 })
@@ -129,6 +131,8 @@ namespace MelveLor.ViewModel.SecondaryScreen
         {
             // The count is refreshed at idle, while the display list is patched right away below.
             Update();
+            //清空
+            if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset) ClearProducts();
             //删除
             if (e.OldItems != null)
             {
