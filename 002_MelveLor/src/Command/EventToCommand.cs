@@ -21,15 +21,15 @@ namespace MelveLor.Command
             // set.
             if (AssociatedObject == null || !AssociatedObject.IsEnabled || Command == null) return;
             // In this mode the trigger's argument is passed on and CanExecute is asked on every
-            // event. In the other mode CommandParameter is used, and the element's IsEnabled, kept
-            // by IsEnable, is what gates execution.
+            // event. In the other mode CommandParameter is used; IsEnable keeps the element's
+            // IsEnabled in step, but with IgnoreEnable it does not, so CanExecute is asked here too.
             if (PassEventArgsToCommand)
             {
                 if (Command.CanExecute(parameter)) Command.Execute(parameter);
             }
             else
             {
-                Command.Execute(CommandParameter);
+                if (Command.CanExecute(CommandParameter)) Command.Execute(CommandParameter);
             }
         }
 

@@ -69,7 +69,8 @@ namespace MelveLor.View.Behaviors
         protected override void OnDetaching()
         {
             base.OnDetaching();
-            this.attachCtrl.RemoveHandler(UIElement.MouseLeftButtonDownEvent, this.HandlerOfMouseDown);
+            // The handler exists only when a drag axis was enabled at attach.
+            if (this.HandlerOfMouseDown != null) this.attachCtrl.RemoveHandler(UIElement.MouseLeftButtonDownEvent, this.HandlerOfMouseDown);
         }
 
         FrameStoryboard animation;
@@ -90,9 +91,10 @@ namespace MelveLor.View.Behaviors
             //如果是对ScrollBar添加MouseDown事件，阻止这个事件，让ScrollBar自己处理。
             if (e.Source is FrameworkElement fe)
             {
-                // Presses inside a ScrollBar's template are left to the bar itself.
+                // Presses inside a ScrollBar's template are left to the bar itself. No release
+                // handler is hooked for them, so the lock is cleared here.
                 var t = TreeHelper.FindTemplatedParent<ScrollBar>(fe);
-                if (t != null) return;
+                if (t != null) { Global.LockerOfDrag = false; return; }
             }
 
             // The move, leave and release handlers exist only for the length of one drag.
@@ -181,9 +183,9 @@ namespace MelveLor.View.Behaviors
 
             var last = points.Last();
             // Release speed uses only samples from the last 30 ms. With fewer than two such
-            // samples there is no glide.
+            // samples, or all on one clock tick (no time span), there is no glide.
             var temp = points.Where(q => q.Value > last.Value.AddMilliseconds(-30)).ToList();
-            if (temp.Count < 2) return;
+            if (temp.Count < 2 || temp.First().Value == last.Value) return;
 
             var first = temp.First();
 

@@ -35,13 +35,16 @@ public sealed class FillBehaviorOnWrapPanel : Behavior<WrapPanel>
                 // px.
                 double o = panel.ActualWidth / x;
                 double xx = 0;
+                // The row is as tall as its tallest child.
+                double h = 0;
                 for (; j < i; j++)
                 {
                     double width = panel.Children[j].DesiredSize.Width * o;
                     panel.Children[j].Arrange(new Rect(xx, y, width, panel.Children[j].DesiredSize.Height));
                     xx += width;
+                    h = System.Math.Max(h, panel.Children[j].DesiredSize.Height);
                 }
-                y += panel.Children[i].DesiredSize.Height;
+                y += h;
                 x = panel.Children[i].DesiredSize.Width;
             }
         }

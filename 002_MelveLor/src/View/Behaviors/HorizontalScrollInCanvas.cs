@@ -127,10 +127,11 @@ namespace MelveLor.View.Behaviors
 
             var last = points.Last();
             var temp = points.Where(q => q.Value > last.Value.AddMilliseconds(-30)).ToList();
-            if (temp.Count < 2)
+            if (temp.Count < 2 || temp.First().Value == last.Value)
             {
-                // No recent samples means the pointer had stopped. A zero move still clamps to the
-                // bounds and snaps to the nearest column.
+                // No recent samples means the pointer had stopped; samples all on one clock tick
+                // give no time span. A zero move still clamps to the bounds and snaps to the
+                // nearest column.
                 Move(0, 0.3);
                 return;
             }

@@ -24,14 +24,13 @@ namespace MelveLor.View.Behaviors
         {
             // An empty Reg turns filtering off.
             if (string.IsNullOrEmpty(Reg)) return;
-            string text = AssociatedObject.Text;
-            var ss = AssociatedObject.SelectedText;
-            // Typed input replaces the selection, so the selected text is removed before testing.
-            if (!string.IsNullOrEmpty(ss)) text = text.Replace(ss, string.Empty);
+            // Typed input replaces the selection at the caret, so the candidate text is built there.
+            int start = AssociatedObject.SelectionStart;
+            string text = AssociatedObject.Text.Remove(start, AssociatedObject.SelectionLength).Insert(start, e.Text);
 
             // Input is refused when the pattern matches nowhere in the candidate text. An
             // unanchored pattern passes as soon as any part of it matches.
-            MatchCollection matched = Regex.Matches(text + e.Text, Reg);
+            MatchCollection matched = Regex.Matches(text, Reg);
             if (!(matched.Count > 0)) e.Handled = true;
         }
     }

@@ -183,8 +183,8 @@ namespace MelveLor.View.Behaviors
             //之前的距离集合，仅限于30毫秒之内的移动. [感觉之前的距离没有太多的意义.只要一直保持移动性，就可以继续加速，由于针对的是瞬间速度，那么很少的移动距离也应该就足够了,针对100个像素的错误稳差]
             var points2 = points.Where(q => q.Value > last.Value.AddMilliseconds(-30)).ToList();
 
-            //点数不足时无法计算加速度
-            if (points2.Count < 2)
+            //点数不足时无法计算加速度；所有点在同一时钟刻度内时，时间差为0，同样无法计算
+            if (points2.Count < 2 || points2.First().Value == last.Value)
             {
                 //给了极短的惯性效果
                 Move(0, 0.3);

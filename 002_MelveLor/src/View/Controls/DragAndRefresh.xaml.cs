@@ -189,10 +189,11 @@ namespace MelveLor.View.Controls
                 points
                 .Where(q => q.Item2 > lastPoint.Item2.AddMilliseconds(-30))
                 .ToList(); // 至移动结束的30毫秒内的移动记录（将采用此刻数据在惯性运动中持续运动）
-            if (frpoints.Count == 1) //没有惯性，直接微调
+            if (frpoints.Count == 1 || frpoints.First().Item2 == lastPoint.Item2) //没有惯性，直接微调
             {
-                // Even without inertia, Move still runs so the content springs back inside its
-                // bounds or to the refresh position.
+                // Even without inertia (also when all samples share one clock tick, so no time
+                // passed), Move still runs so the content springs back inside its bounds or to the
+                // refresh position.
                 Move(0, 0.3);
                 return;
             }

@@ -287,7 +287,7 @@ namespace MelveLor.View.Controls
                     // When Init has not run, it is queued and the rest still runs now on the
                     // current PageCount.
                     if (!isInited) Init();
-                    FirstPageButtonIsEnabled = !(PageIndex == 1);
+                    FirstPageButtonIsEnabled = PageIndex > 1;
                     LastPageButtonIsEnabled = !(PageIndex == PageCount);
                     PrevPageButtonIsEnabled = PageIndex > 1;
                     NextPageButtonIsEnabled = PageIndex < PageCount;

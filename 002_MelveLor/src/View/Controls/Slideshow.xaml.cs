@@ -162,8 +162,8 @@ namespace MelveLor.View.Controls
         }
         public void Start()
         {
-            // boxs is null until Init has run on a visible, sized canvas.
-            if (boxs.Count <= 1) return;
+            // boxs is null until Init has run on a visible, sized canvas; nothing slides then.
+            if (boxs == null || boxs.Count <= 1) return;
             // At most one timeout is pending.
             Stop();
             timer = TimerHelper.SetTimeOut(() =>

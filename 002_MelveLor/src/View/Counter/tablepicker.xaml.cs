@@ -79,9 +79,10 @@ namespace MelveLor.View.Counter
                 Task = new Action(() =>
                 {
                     // Each tile is 140 wide plus a gap of 4. For example, width 600 gives 600 /
-                    // 144 = 4 per row, and each tile becomes 600 / 4 - 4 = 146.
+                    // 144 = 4 per row, and each tile becomes 600 / 4 - 4 = 146. A row holds at
+                    // least one tile, so a width under 144 gives one tile of width - 4.
                     double item_width = 140;
-                    int item_count_every_row = (int)(dr.ActualWidth / (item_width + 4));
+                    int item_count_every_row = Math.Max(1, (int)(dr.ActualWidth / (item_width + 4)));
                     width_table_item = (dr.ActualWidth) / item_count_every_row - 4;
                     // While no tables are loaded, a resize triggers a reload instead of resizing
                     // tiles.
