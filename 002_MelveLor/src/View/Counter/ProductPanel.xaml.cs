@@ -137,6 +137,9 @@ namespace MelveLor.View.Counter
                 // 180-wide tile and 10 margin each side gives 5.
                 var width = (display_width / (margin.Width + margin.Margin.Left + margin.Margin.Right));
                 var height = (display_height / (margin.Height + margin.Margin.Top + margin.Margin.Bottom));
+                // No whole tile fits yet (e.g. zero width before layout); the next SizeChanged
+                // calculates again.
+                if ((int)width == 0) return;
                 // Stretches the tiles to fill the row. 1000 / 5 - 20 gives 180.
                 width_product_item = display_width / (int)width - (margin.Margin.Left + margin.Margin.Right);
                 productItemOfAdd.DesignWidth = width_product_item;
@@ -152,15 +155,11 @@ namespace MelveLor.View.Counter
                     else
                     {
                         SetProductItemWidth();
-                        if (PageIndex == 1)
-                            wrap_products.Children.RemoveRange(1, wrap_products.Children.Count - 1);
-                        else
-                        {
-                            var startRemove = (PageIndex - 1) * PageSize;
-                            wrap_products.Children.RemoveRange(startRemove, wrap_products.Children.Count - startRemove);
-                        }
-                        // Tiles past the kept range are dropped, then reloaded with the new page
-                        // size.
+                        // Keeps only the whole requests at the new page size, rebuilds the tiles
+                        // from them, then reloads the rest with the new page size.
+                        var keep = (PageIndex - 1) * PageSize * PerPageCount;
+                        AllProducts.RemoveRange(keep, AllProducts.Count - keep);
+                        Filter();
                         dr.BeginLoadMore();
                     }
                 }
@@ -181,13 +180,12 @@ namespace MelveLor.View.Counter
         {
             var resultInfo = new ResultInfo<System.Tuple<int, bool>>();
             var products = new List<Product>();
+            // Raw products of this run. Only the UI thread changes AllProducts, in finally.
+            var all = new List<Product>();
             var res = new System.Tuple<bool, ResultInfo<System.Tuple<int, bool>>>(false, resultInfo);
 
             try
             {
-                // Clears the loaded products so PageIndex starts again at 1.
-                AllProducts = new List<Product>();
-
                 var max_items = 0;
                 var max_index = 0;
                 var take = PageSize * PerPageCount;
@@ -195,7 +193,8 @@ namespace MelveLor.View.Counter
 
                 do
                 {
-                    var index = PageIndex;
+                    // Starts again at page 1; a further pass follows only a full page.
+                    var index = all.Count / take + 1;
                     // The server query ignores the second-level category (-1). That filter is
                     // applied locally below.
                     var result = DataSynchronize.Instance.SyncProduct.GetAndUpdate(index, take, CategoryIdOfFirst, -1, Search);
@@ -218,19 +217,20 @@ namespace MelveLor.View.Counter
                     // Keeps requesting until at least one page of matching products is gathered or
                     // the server runs out.
                     products.AddRange(result.Data.Item2.Where(q => CategoryIdOfSecond == -1 || q.CategoryIdOfSecond == CategoryIdOfSecond));
-                    AllProducts.AddRange(result.Data.Item2);
+                    all.AddRange(result.Data.Item2);
                 } while (next && products.Count < PageSize);
 
-                // Item2 is true only when the last index times take equals the reported total. For
-                // example, index 2 with take 200 and a total of 400.
-                resultInfo.Data = new Tuple<int, bool>(products.Count, max_index * take == max_items);
+                // Item2 is true once the last index times take reaches the reported total. For
+                // example, index 2 with take 200 and a total of 350 or 400.
+                resultInfo.Data = new Tuple<int, bool>(products.Count, max_index * take >= max_items);
                 resultInfo.IsSucc = true;
                 return new System.Tuple<bool, ResultInfo<System.Tuple<int, bool>>>(token.IsCancellationRequested, resultInfo);
             }
             finally
             {
                 // The UI is updated on the dispatcher even when the request fails. A failure shows
-                // the message, and success replaces all tiles after the add tile.
+                // the message, and success replaces AllProducts and rebuilds the tiles after the add
+                // tile with the current sub-category.
                 DispatcherHelper.Invoke((a, b) =>
                 {
                     if (token.IsCancellationRequested) return;
@@ -240,9 +240,8 @@ namespace MelveLor.View.Counter
                     }
                     else
                     {
-                        wrap_products.Children.RemoveRange(1, wrap_products.Children.Count - 1);
-                        Products = b;
-                        AddProducts(b);
+                        AllProducts = all;
+                        Filter();
                     }
                 }, resultInfo, products, System.Windows.Threading.DispatcherPriority.Normal);
             }
@@ -252,6 +251,8 @@ namespace MelveLor.View.Counter
         {
             var resultInfo = new ResultInfo<System.Tuple<int, bool>>();
             var products = new List<Product>();
+            // Raw products of this run. Only the UI thread changes AllProducts, in finally.
+            var all = new List<Product>();
             var res = new System.Tuple<bool, ResultInfo<System.Tuple<int, bool>>>(false, resultInfo);
 
             try
@@ -263,7 +264,7 @@ namespace MelveLor.View.Counter
 
                 do
                 {
-                    var index = PageIndex;
+                    var index = PageIndex + all.Count / take;
                     var result = DataSynchronize.Instance.SyncProduct.GetAndUpdate(index, take, CategoryIdOfFirst, -1, Search);
                     if (token.IsCancellationRequested)
                         return new System.Tuple<bool, ResultInfo<Tuple<int, bool>>>(true, null);
@@ -279,10 +280,10 @@ namespace MelveLor.View.Counter
                     next = result.Data.Item2.Count == take;
 
                     products.AddRange(result.Data.Item2.Where(q => CategoryIdOfSecond == -1 || q.CategoryIdOfSecond == CategoryIdOfSecond));
-                    AllProducts.AddRange(result.Data.Item2);
+                    all.AddRange(result.Data.Item2);
                 } while (next && products.Count < PageSize);
 
-                resultInfo.Data = new Tuple<int, bool>(products.Count, max_index * take == max_items);
+                resultInfo.Data = new Tuple<int, bool>(products.Count, max_index * take >= max_items);
                 resultInfo.IsSucc = true;
                 return new System.Tuple<bool, ResultInfo<System.Tuple<int, bool>>>(token.IsCancellationRequested, resultInfo);
             }
@@ -297,7 +298,10 @@ namespace MelveLor.View.Counter
                     }
                     else
                     {
-                        // Appends to the products already shown.
+                        // Appends to the products already shown, filtered by the current
+                        // sub-category.
+                        AllProducts.AddRange(all);
+                        b = all.Where(q => CategoryIdOfSecond == -1 || q.CategoryIdOfSecond == CategoryIdOfSecond).ToList();
                         Products.AddRange(b);
                         AddProducts(b);
                     }

@@ -162,9 +162,9 @@ namespace MelveLor.View.Obvevik
                 return result;
             }
 
-            // By-weight products need a whole number. The test runs on decimal text, which keeps
-            // scale, so 2.0 fails where 2 passes.
-            if (product.PricingMethod == Selvania.Model.PricingMethod.ByWeight)
+            // Products not sold by weight need a whole number. The test runs on decimal text, which
+            // keeps scale, so 2.0 fails where 2 passes.
+            if (product.PricingMethod != Selvania.Model.PricingMethod.ByWeight)
             {
                 if (!Regex.IsMatch(val.ToString(), @"^\d*$"))
                 {
@@ -243,12 +243,11 @@ namespace MelveLor.View.Obvevik
 
                 DispatcherHelper.Invoke(() =>
                 {
-                    // Local marks are cleared only when every request succeeded; on a partial
-                    // failure nothing here changes.
+                    // Local marks are cleared for every product the server cleared; a failure
+                    // is also shown.
                     if (!result.IsSucc)
                     {
                         TextPrompt.Show(result.Msg);
-                        return;
                     }
 
                     foreach (var product in result.Data)

@@ -113,6 +113,9 @@ namespace MelveLor.View.Obvevik
                     // the tile width becomes 1000/5-10 = 190 so the row is filled.
                     int col = (int)(width / (items.Width + items.Margin.Left + items.Margin.Right));
                     int row = (int)Math.Ceiling(height / (items.Height + items.Margin.Top + items.Margin.Bottom));
+                    // No whole tile fits yet (e.g. zero width before layout); the next SizeChanged
+                    // calculates again.
+                    if (col == 0) return;
                     width_product_item = width / col - (items.Margin.Left + items.Margin.Right);
                     productItemOfAdd.DesignWidth = width_product_item;
                     PageSize = col * row;
@@ -125,14 +128,11 @@ namespace MelveLor.View.Obvevik
                         else
                         {
                             SetProductItemWidth();
-                            // Drop the tiles past the pages that still fit at the new PageSize,
-                            // then load the rest again.
-                            if (PageIndex == 1) wrap_products.Children.RemoveRange(1, wrap_products.Children.Count - 1);
-                            else
-                            {
-                                var count = (PageIndex - 1) * PageSize;
-                                wrap_products.Children.RemoveRange(count, wrap_products.Children.Count - count);
-                            }
+                            // Keep only the whole requests at the new PageSize, rebuild the tiles
+                            // from them, then load the rest again.
+                            var count = (PageIndex - 1) * PageSize * PerPageCount;
+                            AllProducts.RemoveRange(count, AllProducts.Count - count);
+                            Filter();
                             dr.BeginLoadMore();
                         }
                     }
@@ -156,20 +156,21 @@ namespace MelveLor.View.Obvevik
         {
             var result = new ResultInfo<Tuple<int, bool>>();
             var products = new List<Product>();
+            // 本次加载的全部商品，只在UI线程（finally）并入AllProducts。
+            var all = new List<Product>();
             var value = new Tuple<bool, ResultInfo<Tuple<int, bool>>>(false, result);
 
             try
             {
-                AllProducts = new List<Product>();
                 // Each request asks for PerPageCount pages at once. For example, 100*2 = 200
                 // products.
                 int total = 0, pageIndex = 0, count = PageSize * PerPageCount;
                 bool loadAll = false;
                 do
                 {
-                    // PageIndex comes from AllProducts.Count, which grows every pass, so each
+                    // The index starts again at 1 and grows with every full page, so each
                     // iteration requests the next batch.
-                    var tempIndex = PageIndex;
+                    var tempIndex = all.Count / count + 1;
                     // The second category is always sent as -1. AllProducts therefore holds every
                     // sub-category, and Filter can switch between them in memory without another
                     // request.
@@ -193,13 +194,13 @@ namespace MelveLor.View.Obvevik
                     loadAll = temp.Data.Item2.Count == count;
 
                     products.AddRange(temp.Data.Item2.Where(q => q.CategoryType == 0 && q.ProductType != 2 && (CategoryIdOfSecond == -1 || q.CategoryIdOfSecond == CategoryIdOfSecond))); //换页条件，条件不是可卖，因为还得加载后面的。
-                    AllProducts.AddRange(temp.Data.Item2);
+                    all.AddRange(temp.Data.Item2);
                 }
                 while (loadAll && products.Count < PageSize);
 
-                // The second value marks the end. For example, a total of 400 with count 200 is
-                // reached at pageIndex 2.
-                result.Data = new Tuple<int, bool>(products.Count, pageIndex * count == total);
+                // The second value marks the end. For example, a total of 350 or 400 with count 200
+                // is reached at pageIndex 2.
+                result.Data = new Tuple<int, bool>(products.Count, pageIndex * count >= total);
                 result.IsSucc = true;
                 return new Tuple<bool, ResultInfo<Tuple<int, bool>>>(token.IsCancellationRequested, result);
             }
@@ -217,10 +218,10 @@ namespace MelveLor.View.Obvevik
                     }
                     else
                     {
-                        // Refresh replaces everything except the add tile.
-                        wrap_products.Children.RemoveRange(1, wrap_products.Children.Count - 1);
-                        Products = b;
-                        AddProducts(b);
+                        // Refresh replaces everything except the add tile, filtered by the current
+                        // second category.
+                        AllProducts = all;
+                        Filter();
                     }
                 }, result, products);
             }
@@ -233,6 +234,8 @@ namespace MelveLor.View.Obvevik
         {
             var result = new ResultInfo<Tuple<int, bool>>();
             var products = new List<Product>();
+            // 本次加载的全部商品，只在UI线程（finally）并入AllProducts。
+            var all = new List<Product>();
             var value = new Tuple<bool, ResultInfo<Tuple<int, bool>>>(false, result);
 
             try
@@ -241,7 +244,7 @@ namespace MelveLor.View.Obvevik
                 bool loadAll = false;
                 do
                 {
-                    var tempIndex = PageIndex;
+                    var tempIndex = PageIndex + all.Count / count;
                     var temp = DataSynchronize.Instance.SyncProduct.GetAndUpdate(tempIndex, count, CategoryIdOfFirst, categoryIdOfSecond: -1, search: Search);
                     if (token.IsCancellationRequested)
                     {
@@ -260,11 +263,11 @@ namespace MelveLor.View.Obvevik
                     loadAll = temp.Data.Item2.Count == count;
 
                     products.AddRange(temp.Data.Item2.Where(q => q.CategoryType == 0 && q.ProductType != 2 && (CategoryIdOfSecond == -1 || q.CategoryIdOfSecond == CategoryIdOfSecond))); //换页条件，条件不是可卖，因为还得加载后面的。
-                    AllProducts.AddRange(temp.Data.Item2);
+                    all.AddRange(temp.Data.Item2);
                 }
                 while (loadAll && products.Count < PageSize);
 
-                result.Data = new Tuple<int, bool>(products.Count, pageIndex * count == total);
+                result.Data = new Tuple<int, bool>(products.Count, pageIndex * count >= total);
                 result.IsSucc = true;
                 return new Tuple<bool, ResultInfo<Tuple<int, bool>>>(token.IsCancellationRequested, result);
             }
@@ -280,6 +283,8 @@ namespace MelveLor.View.Obvevik
                     }
                     else
                     {
+                        AllProducts.AddRange(all);
+                        b = all.Where(q => q.CategoryType == 0 && q.ProductType != 2 && (CategoryIdOfSecond == -1 || q.CategoryIdOfSecond == CategoryIdOfSecond)).ToList(); // 按当前二级分类筛选
                         Products.AddRange(b);// AllProducts不会在分类操作改变
                         AddProducts(b);
                     }
