@@ -37,6 +37,10 @@ namespace MelveLor.View.Member
         /// once.
         /// </summary>
         Action<ResultInfo<Tuple<int, bool>>> refreshCallback;
+        /// <summary>
+        /// The search the listed members were fetched with; load-more pages with it.
+        /// </summary>
+        string searchOfList;
 
         public MemberPicker()
         {
@@ -102,12 +106,13 @@ namespace MelveLor.View.Member
         {
             ResultInfo<Tuple<int, bool>> result = new ResultInfo<Tuple<int, bool>>();
             List<Selvania.Model.Member> data = new List<Selvania.Model.Member>();
+            string search = Controller.Search;
 
             Tuple<bool, ResultInfo<Tuple<int, bool>>> response = new Tuple<bool, ResultInfo<Tuple<int, bool>>>(false, result);
 
             try
             {
-                var r = DataSynchronize.Instance.SyncMember.GetAndUpdate(1, Controller.PageSize, Controller.Search);
+                var r = DataSynchronize.Instance.SyncMember.GetAndUpdate(1, Controller.PageSize, search);
                 if (!r.IsSucc)
                 {
                     result.Msg = r.Msg;
@@ -131,7 +136,7 @@ namespace MelveLor.View.Member
                     if (token.IsCancellationRequested) return;
 
                     // Search is spent by each completed fetch, so later refreshes are unfiltered
-                    // unless it is set again.
+                    // unless it is set again; load-more keeps the listed search.
                     Controller.Search = null;
 
                     if (!a.IsSucc)
@@ -141,6 +146,7 @@ namespace MelveLor.View.Member
                     }
 
                     // Refresh replaces the collection; load-more appends.
+                    searchOfList = search;
                     Controller.Members = new System.Collections.ObjectModel.ObservableCollection<Selvania.Model.Member>(b);
                 }, result, data, System.Windows.Threading.DispatcherPriority.Normal);
             }
@@ -155,7 +161,7 @@ namespace MelveLor.View.Member
 
             try
             {
-                var r = DataSynchronize.Instance.SyncMember.GetAndUpdate(Controller.PageIndexOfNext, Controller.PageSize, Controller.Search);
+                var r = DataSynchronize.Instance.SyncMember.GetAndUpdate(Controller.PageIndexOfNext, Controller.PageSize, searchOfList);
                 if (!r.IsSucc)
                 {
                     result.Msg = r.Msg;

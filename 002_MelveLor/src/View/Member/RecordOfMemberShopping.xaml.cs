@@ -36,6 +36,10 @@ namespace MelveLor.View.Member
         }
 
         public int PageSize { get; } = 100;
+        /// <summary>
+        /// Orders the service has returned so far, skipped ones included; paging follows it.
+        /// </summary>
+        private int countOfFetched;
         private Tuple<bool, ResultInfo<Tuple<int, bool>>> BeginRefresh(CancellationToken token)
         {
             var result = new ResultInfo<Tuple<int, bool>>();
@@ -43,6 +47,7 @@ namespace MelveLor.View.Member
             // Returning before the try skips the finally, so no notice is shown.
             if (Controller.Member == null) return failResult;
             var resultData = new List<Tuple<OrderModel, PrinterTemplateData>>();
+            int fetched = 0;
 
             try
             {
@@ -54,6 +59,7 @@ namespace MelveLor.View.Member
                     result.Msg = innerResult.Msg;
                     return failResult;
                 }
+                fetched = innerResult.Data.OrderList.Count;
                 foreach (var item in innerResult.Data.OrderList)
                 {
                     // Orders without product lines are dropped, so resultData can hold fewer rows
@@ -65,9 +71,9 @@ namespace MelveLor.View.Member
                     var data = new Tuple<OrderModel, PrinterTemplateData>(item, printData);
                     resultData.Add(data);
                 }
-                // Item2, the finished flag, is true when the rows kept from this request equal
+                // Item2, the finished flag, is true when the orders returned by this request equal
                 // RowCount, compared as decimal.
-                result.Data = new Tuple<int, bool>(resultData.Count, (decimal)resultData.Count == innerResult.Data.RowCount);
+                result.Data = new Tuple<int, bool>(resultData.Count, (decimal)fetched == innerResult.Data.RowCount);
                 result.IsSucc = true;
                 return new Tuple<bool, ResultInfo<Tuple<int, bool>>>(token.IsCancellationRequested, result);
             }
@@ -82,7 +88,11 @@ namespace MelveLor.View.Member
                     {
                         View.Controls.TextPrompt.Show(a.Msg);
                     }
-                    else Controller.RecordsOfShopping = new ObservableCollection<Tuple<OrderModel, PrinterTemplateData>>(b);
+                    else
+                    {
+                        countOfFetched = fetched;
+                        Controller.RecordsOfShopping = new ObservableCollection<Tuple<OrderModel, PrinterTemplateData>>(b);
+                    }
                 }, result, resultData);
             }
         }
@@ -93,6 +103,7 @@ namespace MelveLor.View.Member
             var failResult = new Tuple<bool, ResultInfo<Tuple<int, bool>>>(false, result);
             if (Controller.Member == null) return failResult;
             var resultData = new List<Tuple<OrderModel, PrinterTemplateData>>();
+            int fetched = 0;
             try
             {
                 var innerResult = IntelligentService.GetIntelligentSalesList(Global.Setting.Token,
@@ -102,6 +113,7 @@ namespace MelveLor.View.Member
                     result.Msg = innerResult.Msg;
                     return failResult;
                 }
+                fetched = innerResult.Data.OrderList.Count;
                 foreach (var item in innerResult.Data.OrderList)
                 {
                     if (item == null || item.prlist == null || item.prlist.Count <= 0) continue;
@@ -109,7 +121,7 @@ namespace MelveLor.View.Member
                     var data = new Tuple<OrderModel, PrinterTemplateData>(item, printData);
                     resultData.Add(data);
                 }
-                result.Data = new Tuple<int, bool>(resultData.Count, (decimal)resultData.Count == innerResult.Data.RowCount);
+                result.Data = new Tuple<int, bool>(resultData.Count, (decimal)(countOfFetched + fetched) == innerResult.Data.RowCount);
                 result.IsSucc = true;
                 return new Tuple<bool, ResultInfo<Tuple<int, bool>>>(token.IsCancellationRequested, result);
             }
@@ -124,6 +136,7 @@ namespace MelveLor.View.Member
                     }
                     else
                     {
+                        countOfFetched += fetched;
                         foreach (var item in b)
                         {
                             Controller.RecordsOfShopping.Add(item);
@@ -150,9 +163,9 @@ namespace MelveLor.View.Member
         {
             get
             {
-                // This counts kept orders only. With 100 rows loaded, the next page is ceil(101 /
-                // 100) = 2.
-                return (int)Math.Ceiling((double)(Controller.RecordsOfShopping.Count + 1) / PageSize);
+                // This counts fetched orders, skipped ones included. With 100 fetched, the next page
+                // is ceil(101 / 100) = 2.
+                return (int)Math.Ceiling((double)(countOfFetched + 1) / PageSize);
             }
         }
     }

@@ -319,9 +319,9 @@ namespace MelveLor.ViewModel.Member
                 this.MemberLevel = Global.Setting.MemberLevels.FirstOrDefault(q => q.memberlevel_id == Member.MemberLevelId) ?? new sv_memberlevel();
                 this.MemberGroup = Global.Setting.MemberGroups.FirstOrDefault(q => q.membergroup_id == Member.MemberGroupId) ?? new sv_membergroup();
                 if (this.Member.EmployeeId.HasValue)
-                    this.Employee = Global.Setting.Employees.FirstOrDefault(q => q.OnlineId == this.Member.EmployeeId.Value) ?? new Employee();
+                    this.Employee = Global.Setting.Employees.FirstOrDefault(q => q.OnlineId == this.Member.EmployeeId.Value) ?? new Employee() { OnlineId = this.Member.EmployeeId.Value };
                 if (this.Member.ReferrerId.HasValue)
-                    this.Referrer = Global.Setting.Members.FirstOrDefault(q => q.OnlineId == this.Member.ReferrerId.Value) ?? new Selvania.Model.Member();
+                    this.Referrer = Global.Setting.Members.FirstOrDefault(q => q.OnlineId == this.Member.ReferrerId.Value) ?? new Selvania.Model.Member() { OnlineId = this.Member.ReferrerId.Value, Name = this.Member.ReferrerName };
             }
         }
         /// <summary>
@@ -412,6 +412,8 @@ namespace MelveLor.ViewModel.Member
                 this.AmountOfGive = null;
                 this.Tips = null;
                 this.integral = null;
+                this.Member.GivingType = 0;
+                this.Member.AmountOfActivity = 0;
                 return;
             }
             var rechargeAmount = this.Amount.Value;
