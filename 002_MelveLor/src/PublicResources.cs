@@ -90,15 +90,18 @@ namespace MelveLor
 
         /// <summary>
         /// All event handlers are attached inside the connect callback, so none exist until the
-        /// first connection succeeds.
+        /// first connection succeeds. A reconnect fires the callback again but attaches nothing more.
         /// </summary>
         public static void InitSocket()
         {
             //等待连接，若没连接就发消息，对方会接收不到改变
             socket = IO.Socket(Global.SocketUrl);
+            var registered = false;
 
             socket.On(Quobject.SocketIoClientDotNet.Client.Socket.EVENT_CONNECT, (e) =>
             {
+                if (registered) return;
+                registered = true;
                 var obj = new JObject
                 {
                     { "user_id", Global.Setting.UserInfo.user_id }

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -64,6 +65,18 @@ namespace MelveLor.Tests.Synchronize
 
             var configs = Sync<List<UserModuleConfigModel>>(new SyncUserConfig().Sync);
             Assert.True(configs.Single(q => q.sv_user_module_code == "DishIsPrintedOnce").details.Single().sv_detail_is_enable);
+        }
+
+        [Fact]
+        public void Only_fetched_products_with_zero_stock_keep_the_cached_stock()
+        {
+            // UpdateGlobal runs on the dispatcher in the program, so it is called directly here.
+            Global.Setting.Products = new List<Product> { new Product { OnlineId = 1, TotalQuantityOfObvevik = 4 }, new Product { OnlineId = 2, TotalQuantityOfObvevik = 3 } };
+            var fetched = new List<Product> { new Product { OnlineId = 1 }, new Product { OnlineId = 2, TotalQuantityOfObvevik = 5 } };
+
+            typeof(SyncProduct).GetMethod("UpdateGlobal", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new SyncProduct(), new object[] { fetched });
+
+            Assert.Equal(new decimal[] { 4, 5 }, Global.Setting.Products.Select(q => q.TotalQuantityOfObvevik));
         }
 
         [Fact]

@@ -62,6 +62,7 @@ namespace MelveLor.View.Controls
             if (token.IsCancellationRequested)
                 return;
             List<without_list> list = new List<without_list>();
+            bool done = false;
             try
             {
                 //获取挂单列表
@@ -75,8 +76,8 @@ namespace MelveLor.View.Controls
                 {
                     ResultInfo<Tuple<int, List<without_list>>> result = OrderService.GetWithoutList(Global.Setting.Token, false, size,
                         i, 0, 0);
-                    // A return inside try still runs the finally block, so the comparison and
-                    // rescheduling below run with whatever pages were gathered so far.
+                    // A return inside try still runs the finally block, so the rescheduling below
+                    // still runs, but done stays false and the partial list is not compared.
                     if (token.IsCancellationRequested)
                         return;
                     if (result.IsSucc == false)
@@ -84,14 +85,19 @@ namespace MelveLor.View.Controls
                     max = result.Data.Item1;
                     list.AddRange(result.Data.Item2);
                 } while (i++ < max);
+                done = true;
             }
             finally
             {
                 DispatcherHelper.Invoke(() =>
                 {
+                    // A Stop or a new Start during the fetch ends the chain before any comparison,
+                    // sound, socket message, prompt or callback.
+                    if (token.IsCancellationRequested)
+                        return;
                     // Only ids not seen in the previous poll trigger the sound, socket message and
                     // prompt. The stored ids are then replaced, so removed orders drop out.
-                    if (list.Any(q => withoutIds.Contains(q.sv_without_list_id) == false)) //新增的单
+                    if (done && list.Any(q => withoutIds.Contains(q.sv_without_list_id) == false)) //新增的单
                     {
                         withoutIds = list.Select(q => q.sv_without_list_id).ToList();
                         new Player.Mp3Player().Play("jiedan_old.mp3");
@@ -102,16 +108,15 @@ namespace MelveLor.View.Controls
                     }
                     else
                     {
-                        // When there are no new ids but the count differs, the callback runs with
-                        // false and without sound or prompt.
-                        if (list.Count != withoutIds.Count) //数据长度有变化
+                        // When there are no new ids but the count differs, the stored ids are
+                        // replaced and the callback runs with false and without sound or prompt.
+                        if (done && list.Count != withoutIds.Count) //数据长度有变化
+                        {
+                            withoutIds = list.Select(q => q.sv_without_list_id).ToList();
                             ReceivedCallback?.Invoke(list, false);
+                        }
                     }
-                    // This check comes after the callback and before the timer is set, so a Stop
-                    // during the fetch ends the chain. An Interval of 0 reschedules at once; a
-                    // negative one stops polling.
-                    if (token.IsCancellationRequested)
-                        return;
+                    // An Interval of 0 reschedules at once; a negative one stops polling.
                     //启动定时器
                     if (Interval >= 0)
                         timer = TimerHelper.SetTimeOut(n =>

@@ -143,11 +143,12 @@ namespace MelveLor.View.Print
             //本地打印
             try
             {
-                PrintDocument doc = new PrintDocument();
+                using PrintDocument doc = new PrintDocument();
                 doc.DefaultPageSettings.PrinterSettings.PrinterName = ip;
                 doc.PrintPage += new PrintPageEventHandler((sender, e) =>
                   {
-                      e.Graphics.DrawString(text, new System.Drawing.Font("微软雅黑", 9), System.Drawing.Brushes.Black, new System.Drawing.PointF(0, 0));
+                      using var font = new System.Drawing.Font("微软雅黑", 9);
+                      e.Graphics.DrawString(text, font, System.Drawing.Brushes.Black, new System.Drawing.PointF(0, 0));
                   });
                 // StandardPrintController prints without the status dialog that PrintDocument
                 // shows by default.
@@ -380,19 +381,19 @@ namespace MelveLor.View.Print
         private void PrintToNet(int printId, string ip, int port, byte[] bytes, int count)
         {
             //获取打印记录
-            GetPrintRecord(count);
+            var record = GetPrintRecord(count);
 
             //非重打时记录打印机信息
             if (!IsPrintRecord)
             {
                 // On a reprint the stored printer fields are kept, so the record stays tied to the
                 // printer it was made for.
-                PrintRecord.PrintId = printId;
-                PrintRecord.PrinterIp = ip;
-                PrintRecord.PrinterPort = port;
+                record.PrintId = printId;
+                record.PrinterIp = ip;
+                record.PrinterPort = port;
             }
 
-            NetPrinter.Instance.PrintThenRecord(PrintRecord, bytes, CanRecord);
+            NetPrinter.Instance.PrintThenRecord(record, bytes, CanRecord);
         }
 
         /// <summary>
@@ -421,16 +422,16 @@ namespace MelveLor.View.Print
         /// 生成打印记录
         /// </summary>
         /// <returns></returns>
-        private void GetPrintRecord(int count)
+        private PrintRecord GetPrintRecord(int count)
         {
             // A reprint keeps the record it was given, so its Copies, Success and printer fields
             // carry over. The callers then count the remaining copies from the stored totals.
             // Otherwise a new record is built on every call, one per printer.
             if (IsPrintRecord)
-                return;
+                return PrintRecord;
 
             //重打数据
-            PrintRecord = new Selvania.Model.PrintRecord()
+            var record = new Selvania.Model.PrintRecord()
             {
                 Name = PrinterTemplateType.GetName(),
                 Code = PrinterTemplateType.ToString(),
@@ -446,52 +447,52 @@ namespace MelveLor.View.Print
             // so both places must change together.
             if (PrinterTemplateData != null)
             {
-                PrintRecord.PrintData = JsonConvert.SerializeObject(PrinterTemplateData,
+                record.PrintData = JsonConvert.SerializeObject(PrinterTemplateData,
                     new JsonSerializerSettings() { DefaultValueHandling = DefaultValueHandling.Ignore });
 
-                PrintRecord.DataType = 2;
+                record.DataType = 2;
             }
             else if (ChangeTableTemplateData != null)
             {
-                PrintRecord.PrintData = JsonConvert.SerializeObject(ChangeTableTemplateData,
+                record.PrintData = JsonConvert.SerializeObject(ChangeTableTemplateData,
                     new JsonSerializerSettings() { DefaultValueHandling = DefaultValueHandling.Ignore });
 
-                PrintRecord.DataType = 2;
+                record.DataType = 2;
             }
             else if (MemberTemplateData != null)
             {
-                PrintRecord.PrintData = JsonConvert.SerializeObject(MemberTemplateData,
+                record.PrintData = JsonConvert.SerializeObject(MemberTemplateData,
                     new JsonSerializerSettings() { DefaultValueHandling = DefaultValueHandling.Ignore });
 
-                PrintRecord.DataType = 2;
+                record.DataType = 2;
             }
             else if (ConnectTemplateData != null)
             {
-                PrintRecord.PrintData = JsonConvert.SerializeObject(ConnectTemplateData,
+                record.PrintData = JsonConvert.SerializeObject(ConnectTemplateData,
                     new JsonSerializerSettings() { DefaultValueHandling = DefaultValueHandling.Ignore });
 
-                PrintRecord.DataType = 2;
+                record.DataType = 2;
             }
             else if (LabelTemplateData != null)
             {
-                PrintRecord.PrintData = JsonConvert.SerializeObject(LabelTemplateData,
+                record.PrintData = JsonConvert.SerializeObject(LabelTemplateData,
                    new JsonSerializerSettings() { DefaultValueHandling = DefaultValueHandling.Ignore });
 
-                PrintRecord.DataType = 2;
+                record.DataType = 2;
             }
             else if (PageInfo != null)
             {
-                PrintRecord.PrintData = JsonConvert.SerializeObject(PageInfo,
+                record.PrintData = JsonConvert.SerializeObject(PageInfo,
                    new JsonSerializerSettings() { DefaultValueHandling = DefaultValueHandling.Ignore });
 
-                PrintRecord.DataType = 1;
+                record.DataType = 1;
             }
             else if (PageInfoOfLabel != null)
             {
-                PrintRecord.PrintData = JsonConvert.SerializeObject(PageInfoOfLabel,
+                record.PrintData = JsonConvert.SerializeObject(PageInfoOfLabel,
                    new JsonSerializerSettings() { DefaultValueHandling = DefaultValueHandling.Ignore });
 
-                PrintRecord.DataType = 1;
+                record.DataType = 1;
             }
 
             //打印模式
@@ -504,7 +505,7 @@ namespace MelveLor.View.Print
                 case PrinterTemplateType.BQ36_50:
                 case PrinterTemplateType.BQ35_100:
                 case PrinterTemplateType.BQ35_30:
-                    PrintRecord.PrintMode = 0;
+                    record.PrintMode = 0;
                     break;
                 case PrinterTemplateType.Template_Member_OpenCard:
                 case PrinterTemplateType.Template_Enter:
@@ -515,12 +516,13 @@ namespace MelveLor.View.Print
                 case PrinterTemplateType.Template_Member_TopUp:
                 case PrinterTemplateType.Template_Member_ToDay_Info:
                 case PrinterTemplateType.Template_Member_Day_Result:
-                    PrintRecord.PrintMode = 1;
+                    record.PrintMode = 1;
                     break;
                 default:
-                    PrintRecord.PrintMode = 2;
+                    record.PrintMode = 2;
                     break;
             }
+            return record;
         }
 
         /// <summary>
@@ -541,16 +543,16 @@ namespace MelveLor.View.Print
             {
                 //获取打印记录
                 int count = Copies.HasValue ? Copies.Value : p.printCount;
-                GetPrintRecord(count);
+                var record = GetPrintRecord(count);
                 if (!IsPrintRecord)
                 {
-                    PrintRecord.PrintId = p.id;
-                    PrintRecord.PrinterIp = p.ip;
-                    PrintRecord.PrinterPort = p.port.ToObject<int>();
+                    record.PrintId = p.id;
+                    record.PrinterIp = p.ip;
+                    record.PrinterPort = p.port.ToObject<int>();
                 }
 
                 //离线打印未完成的打印份数
-                count = PrintRecord.Copies - PrintRecord.Success;
+                count = record.Copies - record.Success;
 
                 //xps打印
                 PrintQueue queue = PrintHelper.GetPrintQueue(p.ip, count);
@@ -561,8 +563,8 @@ namespace MelveLor.View.Print
                 // sent only on success, and the record is saved either way when CanRecord is set.
                 PrintHelper.PrintAsync(doc, queue, (flag) =>
                 {
-                    if (flag) PrintRecord.Success += count;
-                    if (CanRecord) NetPrinter.Instance.AddOrUpdateRecord(PrintRecord);
+                    if (flag) record.Success += count;
+                    if (CanRecord) NetPrinter.Instance.AddOrUpdateRecord(record);
                 });
             }
         }
@@ -583,16 +585,16 @@ namespace MelveLor.View.Print
                 {
                     //获取打印记录
                     int copies = Copies.HasValue ? Copies.Value : p.printCount;
-                    GetPrintRecord(copies);
+                    var record = GetPrintRecord(copies);
                     if (!IsPrintRecord)
                     {
-                        PrintRecord.PrintId = p.id;
-                        PrintRecord.PrinterIp = p.ip;
-                        PrintRecord.PrinterPort = p.port.ToObject<int>();
+                        record.PrintId = p.id;
+                        record.PrinterIp = p.ip;
+                        record.PrinterPort = p.port.ToObject<int>();
                     }
 
                     //离线打印未完成的打印份数
-                    copies = PrintRecord.Copies - PrintRecord.Success;
+                    copies = record.Copies - record.Success;
 
                     //base打印
                     PrintQueue queue = PrintHelper.GetPrintQueue(p.ip, copies);
@@ -600,8 +602,8 @@ namespace MelveLor.View.Print
                         continue;
 
                     bool flag = new PageInfoToPrintDocumentBuilder(PageInfo).Print(queue.FullName, (short)copies);
-                    if (flag) PrintRecord.Success += copies;
-                    if (CanRecord) NetPrinter.Instance.AddOrUpdateRecord(PrintRecord);
+                    if (flag) record.Success += copies;
+                    if (CanRecord) NetPrinter.Instance.AddOrUpdateRecord(record);
                 }
             });
         }
@@ -646,16 +648,16 @@ namespace MelveLor.View.Print
                 {
                     //获取打印记录
                     int copies = Copies.HasValue ? Copies.Value : p.printCount;
-                    GetPrintRecord(copies);
+                    var record = GetPrintRecord(copies);
                     if (!IsPrintRecord)
                     {
-                        PrintRecord.PrintId = p.id;
-                        PrintRecord.PrinterIp = p.ip;
-                        PrintRecord.PrinterPort = p.port.ToObject<int>();
+                        record.PrintId = p.id;
+                        record.PrinterIp = p.ip;
+                        record.PrinterPort = p.port.ToObject<int>();
                     }
 
                     //离线未打印的打印份数
-                    copies = PrintRecord.Copies - PrintRecord.Success;
+                    copies = record.Copies - record.Success;
 
                     //base打印
                     PrintQueue queue = PrintHelper.GetPrintQueue(p.ip, copies);
@@ -663,8 +665,8 @@ namespace MelveLor.View.Print
                         continue;
 
                     bool flag = new PageInfoOfLabelToPrintDocumentBuilder(PageInfoOfLabel).Print(queue.FullName, (short)copies);
-                    if (flag) PrintRecord.Success += copies;
-                    if (CanRecord) NetPrinter.Instance.AddOrUpdateRecord(PrintRecord);
+                    if (flag) record.Success += copies;
+                    if (CanRecord) NetPrinter.Instance.AddOrUpdateRecord(record);
                 }
             });
         }
@@ -685,16 +687,16 @@ namespace MelveLor.View.Print
             {
                 //获取打印记录
                 int copies = Copies.HasValue ? Copies.Value : p.printCount;
-                GetPrintRecord(copies);
+                var record = GetPrintRecord(copies);
                 if (!IsPrintRecord)
                 {
-                    PrintRecord.PrintId = p.id;
-                    PrintRecord.PrinterIp = p.ip;
-                    PrintRecord.PrinterPort = p.port.ToObject<int>();
+                    record.PrintId = p.id;
+                    record.PrinterIp = p.ip;
+                    record.PrinterPort = p.port.ToObject<int>();
                 }
 
                 //离线打印未完成的打印份数
-                copies = PrintRecord.Copies - PrintRecord.Success;
+                copies = record.Copies - record.Success;
 
                 //xps打印
                 PrintQueue queue = PrintHelper.GetPrintQueue(p.ip, copies);
@@ -702,8 +704,8 @@ namespace MelveLor.View.Print
                     continue;
 
                 bool flag = template.Print(queue);
-                if (flag) PrintRecord.Success += copies;
-                if (CanRecord) NetPrinter.Instance.AddOrUpdateRecord(PrintRecord);
+                if (flag) record.Success += copies;
+                if (CanRecord) NetPrinter.Instance.AddOrUpdateRecord(record);
             }
         }
 

@@ -165,6 +165,11 @@ namespace MelveLor.ViewModel.Print
         // 保存
         private void SaveExecute()
         {
+            if (PageInfo == null)
+            {
+                TextPrompt.Show(TipNull, 1000);
+                return;
+            }
             Loading loading = new Loading();
             loading.Show();
             ThreadHelper.CreateThread(() =>
@@ -182,6 +187,7 @@ namespace MelveLor.ViewModel.Print
         // 刷新
         private void RefreshExecute()
         {
+            if (PageInfo == null) return;
             this.Document = PageInfo.ToFlowDocument();
         }
 

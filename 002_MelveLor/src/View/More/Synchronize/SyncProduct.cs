@@ -163,10 +163,10 @@ namespace MelveLor.View.More.Synchronize
                         var syncRecords = db.Set<SyncRecord>().Where(q => q.UserId == Global.Setting.UserInfo.user_id && q.TableName == "Product").ToList();
                         if (syncRecords.Count > 0)//有同步记录
                         {
-                            hasSync = true;
                             var list = db.Set<Product>().Where(q => q.UserId == Global.Setting.UserInfo.user_id).OrderBy(q => q.CategoryIdOfFirst).ThenBy(q => q.CategoryIdOfSecond).ThenBy(q => q.Name).ToList();
                             DispatcherHelper.Invoke(() =>
                             {
+                                hasSync = true;
                                 UpdateGlobal(list);
                                 var Info = new ResultInfo<List<Product>> { Data = Global.Setting.Products, IsSucc = true };
                                 callback?.Invoke(Info);
@@ -235,9 +235,8 @@ namespace MelveLor.View.More.Synchronize
             if (products.Count == 0)
                 return;
 
-            // If any incoming product has zero stock, every incoming product matched by OnlineId
-            // to a cached one with positive stock takes the cached quantity, not only the zero
-            // ones.
+            // Incoming products with zero stock that match by OnlineId a cached one with positive
+            // stock take the cached quantity; the others keep their fresh stock.
             if (products.Any(q => q.TotalQuantityOfObvevik == 0))//存在库存数量为 0 的产品
             {
                 var list = Global.Setting.Products.Where(q => q.TotalQuantityOfObvevik > 0).ToList();//已有库存(数量大于0)
@@ -246,7 +245,7 @@ namespace MelveLor.View.More.Synchronize
                     foreach (var item in products)
                     {
                         var temp = list.FirstOrDefault(q => q.OnlineId == item.OnlineId);
-                        if (temp != null)
+                        if (temp != null && item.TotalQuantityOfObvevik == 0)
                             item.TotalQuantityOfObvevik = temp.TotalQuantityOfObvevik;
                     }
                 }

@@ -155,10 +155,10 @@ namespace MelveLor.View.More.Synchronize
                         var syncRecords = db.Set<SyncRecord>().Where(q => q.UserId == Global.Setting.UserInfo.user_id && q.TableName == "ProductCategory").ToList();
                         if (syncRecords.Count > 0)//有同步记录
                         {
-                            HasSync = true;
                             var list = db.Set<ProductCategory>().Where(q => q.UserId == Global.Setting.UserInfo.user_id).OrderBy(q => q.Sort).ThenBy(q => q.Name).ToList();
                             DispatcherHelper.Invoke(() =>
                             {
+                                HasSync = true;
                                 Global.Setting.ProductCategories = list;
                                 var Info = new ResultInfo<List<ProductCategory>> { Data = Global.Setting.ProductCategories, IsSucc = true };
                                 callback?.Invoke(Info);
