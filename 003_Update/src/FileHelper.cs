@@ -84,8 +84,6 @@ namespace Update {
                     // closed the streams and reported progress 1 by this point.
                     int m_count = total_length - read_length;
                     if (m_count == 0) {
-                        s_stream.Close();
-                        t_stream.Close();
                         return;
                     }
                     // The last chunk is sized to the remainder. For example, 10000 bytes are read
