@@ -38,7 +38,7 @@ namespace MelveLor
             // 菜单项按添加的顺序排列，启动时显示第一项：this.AddMenu("名称", () => 创建界面);
             this.AddMenu("餐台", () => new View.Counter.DiningTable());
             if (!Global.Setting.IsDinner) this.AddMenu("点单", () => View.Counter.CounterMain.Instance);
-            this.AddMenu("沽清", () => new View.Obvevik.ObvevikMain());
+            this.AddMenu("沽清", () => new View.SoldOut.SoldOutMain());
             this.AddMenu("会员", () => new View.Member.MemberMain());
             this.AddMenu("打印设置", () => new View.Print.PrintMain());
             this.AddMenu("标签打印", () => new View.Print.PrintLabel());

@@ -23,9 +23,9 @@ namespace MelveLor
         public static ResultInfo<decimal?> CanShopping(long productId, decimal num = 0)
         {
             var data = new ResultInfo<decimal?>();
-            // Dishes that DataHelper.CanObvevik rejects get no limit at all: success is returned
+            // Dishes that DataHelper.CanSoldOut rejects get no limit at all: success is returned
             // with Data left null.
-            if (!DataHelper.CanObvevik(productId))
+            if (!DataHelper.CanSoldOut(productId))
             {
                 data.IsSucc = true;
                 return data;
@@ -60,14 +60,14 @@ namespace MelveLor
                 }
             }
             //判断是否是沽清的菜
-            if (product.IsObvevik)
+            if (product.IsSoldOut)
             {
-                data.Data = product.QuantityOfObvevik;
+                data.Data = product.QuantityOfSoldOut;
                 // A count equal to the limit still passes, because only a negative remainder
                 // fails.
-                if (product.QuantityOfObvevik - count < 0)
+                if (product.QuantityOfSoldOut - count < 0)
                 {
-                    data.Msg = "不能大于沽清数量：" + product.QuantityOfObvevik;
+                    data.Msg = "不能大于沽清数量：" + product.QuantityOfSoldOut;
                     return data;
                 }
             }
@@ -502,13 +502,13 @@ namespace MelveLor
         /// <summary>
         /// 沽清图片
         /// </summary>
-        public static BitmapImage ImageOfObvevik { get; } = new BitmapImage(new Uri("/image/outofsomething/已沽清.png", UriKind.Relative));
+        public static BitmapImage ImageOfSoldOut { get; } = new BitmapImage(new Uri("/image/outofsomething/已沽清.png", UriKind.Relative));
 
 
         /// <summary>
         /// 已售完的菜
         /// </summary>
-        public static BitmapImage ImageOfSoldOut { get; } = new BitmapImage(new Uri("/image/Counter/已售完.png", UriKind.Relative));
+        public static BitmapImage ImageOfOutOfStock { get; } = new BitmapImage(new Uri("/image/Counter/已售完.png", UriKind.Relative));
 
 
 

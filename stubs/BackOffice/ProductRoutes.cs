@@ -32,7 +32,7 @@ namespace BackOffice
         [Route("api/Product/GetSelectList")]
         private object GetSelectList(Request request)
         {
-            return new JArray(this.Table("sv_product").Where(q => (bool)q["IsObvevik"]).Select(q => q.DeepClone()));
+            return new JArray(this.Table("sv_product").Where(q => (bool)q["IsSoldOut"]).Select(q => q.DeepClone()));
         }
 
         [Route("api/Product/OperateProductExtend")]
@@ -40,9 +40,9 @@ namespace BackOffice
         {
             var extend = request.Json;
             var product = this.Find("sv_product", "OnlineId", (long)extend["product_id"], "商品不存在");
-            product["IsObvevik"] = extend["sv_is_select"];
-            product["TotalQuantityOfObvevik"] = extend["sv_select_count"];
-            product["QuantityOfObvevik"] = extend["sv_select_remaining"];
+            product["IsSoldOut"] = extend["sv_is_select"];
+            product["TotalQuantityOfSoldOut"] = extend["sv_select_count"];
+            product["QuantityOfSoldOut"] = extend["sv_select_remaining"];
             return null;
         }
 
@@ -137,8 +137,8 @@ namespace BackOffice
                 this.Table("without_product").Add(dish.DeepClone());
                 // A dish marked sold-out has its remaining count lowered by the quantity ordered.
                 var product = this.Table("sv_product").Children<JObject>().FirstOrDefault(q => (long)q["OnlineId"] == (long)dish["product_id"]);
-                if (product != null && (bool)product["IsObvevik"])
-                    product["QuantityOfObvevik"] = (decimal)product["QuantityOfObvevik"] - (decimal)dish["product_num"];
+                if (product != null && (bool)product["IsSoldOut"])
+                    product["QuantityOfSoldOut"] = (decimal)product["QuantityOfSoldOut"] - (decimal)dish["product_num"];
             }
             this.RefreshTableState((long)table["sv_table_id"]);
             return (string)posted["everyday_serialnumber"] ?? (string)order["everyday_serialnumber"];

@@ -58,7 +58,7 @@ namespace Selvania.Common
         /// <summary>
         /// 商品是否参与沽清：缓存中的菜品，套餐除外
         /// </summary>
-        public static bool CanObvevik(long productId)
+        public static bool CanSoldOut(long productId)
         {
             var product = Global.Setting.Products.FirstOrDefault(q => q.OnlineId == productId);
             return product != null && product.CategoryType == 0 && product.ProductType != 2;

@@ -16,8 +16,8 @@ namespace Selvania.Model
         private string images;
         private int productType;
         private int pricingMethod;
-        private bool isObvevik;
-        private decimal quantityOfObvevik;
+        private bool isSoldOut;
+        private decimal quantityOfSoldOut;
         private decimal quantityOfStock;
 
         public string Name
@@ -72,25 +72,25 @@ namespace Selvania.Model
         /// <summary>
         /// 是否沽清
         /// </summary>
-        public bool IsObvevik
+        public bool IsSoldOut
         {
-            get { return isObvevik; }
-            set { Set(ref isObvevik, value); }
+            get { return isSoldOut; }
+            set { Set(ref isSoldOut, value); }
         }
 
         /// <summary>
         /// 沽清剩余数量
         /// </summary>
-        public decimal QuantityOfObvevik
+        public decimal QuantityOfSoldOut
         {
-            get { return quantityOfObvevik; }
-            set { Set(ref quantityOfObvevik, value); }
+            get { return quantityOfSoldOut; }
+            set { Set(ref quantityOfSoldOut, value); }
         }
 
         /// <summary>
         /// 沽清数量
         /// </summary>
-        public decimal TotalQuantityOfObvevik { get; set; }
+        public decimal TotalQuantityOfSoldOut { get; set; }
 
         /// <summary>
         /// 库存数量
@@ -171,7 +171,7 @@ namespace Selvania.Model
         /// </summary>
         public sv_product_extend ToSvProduct()
         {
-            return new sv_product_extend { product_id = this.OnlineId, sv_is_select = this.IsObvevik, sv_select_count = this.TotalQuantityOfObvevik, sv_select_remaining = this.QuantityOfObvevik };
+            return new sv_product_extend { product_id = this.OnlineId, sv_is_select = this.IsSoldOut, sv_select_count = this.TotalQuantityOfSoldOut, sv_select_remaining = this.QuantityOfSoldOut };
         }
     }
 

@@ -152,7 +152,7 @@ namespace Selvania.Model
         /// <summary>
         /// 更新缓存中商品的沽清剩余数量（withStock 时也更新库存）：退菜时加回，新菜下单后减去；套餐按其中的菜品计
         /// </summary>
-        public void SetObvevik(bool isReturn, bool withStock)
+        public void SetSoldOut(bool isReturn, bool withStock)
         {
             if (!isReturn && !this.IsNew)
                 return;
@@ -165,8 +165,8 @@ namespace Selvania.Model
                 if (product == null)
                     continue;
                 var quantity = isReturn ? line.Quantity : -line.Quantity;
-                if (product.IsObvevik)
-                    product.QuantityOfObvevik += quantity;
+                if (product.IsSoldOut)
+                    product.QuantityOfSoldOut += quantity;
                 if (withStock)
                     product.QuantityOfStock += quantity;
             }

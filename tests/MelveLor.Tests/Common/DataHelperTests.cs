@@ -56,7 +56,7 @@ namespace MelveLor.Tests.Common
         {
             Global.Setting = new Setting { Products = { new Product { OnlineId = 1 }, new Product { OnlineId = 2, ProductType = 2 }, new Product { OnlineId = 3, CategoryType = 1 } } };
 
-            Assert.Equal(new[] { true, false, false, false }, new long[] { 1, 2, 3, 4 }.Select(DataHelper.CanObvevik));
+            Assert.Equal(new[] { true, false, false, false }, new long[] { 1, 2, 3, 4 }.Select(DataHelper.CanSoldOut));
         }
     }
 }

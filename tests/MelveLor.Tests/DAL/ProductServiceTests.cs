@@ -32,8 +32,8 @@ namespace MelveLor.Tests.DAL
             Assert.True(ProductService.OperateProductExtend(Key, new sv_product_extend { product_id = 4 }).IsSucc);
 
             var product = ProductService.GetSelectList(Key).Data.Single();
-            Assert.Equal((1L, 3m, 3m), (product.OnlineId, product.QuantityOfObvevik, product.TotalQuantityOfObvevik));
-            Assert.False(ProductService.GetProductList(Key, 1, 10, 1, 12).Data.Item2.Single(q => q.OnlineId == 4).IsObvevik);
+            Assert.Equal((1L, 3m, 3m), (product.OnlineId, product.QuantityOfSoldOut, product.TotalQuantityOfSoldOut));
+            Assert.False(ProductService.GetProductList(Key, 1, 10, 1, 12).Data.Item2.Single(q => q.OnlineId == 4).IsSoldOut);
             Assert.Equal("设置沽清失败：商品不存在", ProductService.OperateProductExtend(Key, new sv_product_extend { product_id = 99 }).Msg);
         }
 
@@ -54,7 +54,7 @@ namespace MelveLor.Tests.DAL
             var held = OrderService.GetGuandanmModelByTableId(Key, 2, 0).Data;
             Assert.Equal((105L, serial, 100m), (held.sv_without_list_id, held.everyday_serialnumber, held.sv_order_total_money));
             Assert.Equal(new long[] { 1, 4 }, held.prlist.Select(q => q.product_id));
-            Assert.Equal(0.5m, ProductService.GetSelectList(Key).Data.Single().QuantityOfObvevik);
+            Assert.Equal(0.5m, ProductService.GetSelectList(Key).Data.Single().QuantityOfSoldOut);
             var table = CateringService.GetCashierRegionTableInfo(Key).Data.CateringTablePageList.Single(q => q.sv_table_id == 2);
             Assert.Equal((EnumTableUsingState.在审慎, 3), (table.sv_table_using_state, table.sv_table_use_number));
         }

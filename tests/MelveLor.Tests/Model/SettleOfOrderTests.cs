@@ -14,7 +14,7 @@ namespace MelveLor.Tests.Model
     public class SettleOfOrderTests
     {
         private readonly Product rice = new Product { OnlineId = 1, Name = "米饭", UnitPrice = 2 };
-        private readonly Product chicken = new Product { OnlineId = 2, Name = "宫保鸡丁", UnitPrice = 30, MinimumPrice = 20, IsObvevik = true, QuantityOfObvevik = 10 };
+        private readonly Product chicken = new Product { OnlineId = 2, Name = "宫保鸡丁", UnitPrice = 30, MinimumPrice = 20, IsSoldOut = true, QuantityOfSoldOut = 10 };
         private readonly Product soup = new Product { OnlineId = 3, Name = "例汤", UnitPrice = 8 };
 
         public SettleOfOrderTests()
@@ -58,15 +58,15 @@ namespace MelveLor.Tests.Model
             Assert.Equal(new[] { 1m, 2m }, group.Select(q => q.QuantityOfBuy));
             Assert.Equal(new[] { false }, line.PackageProductGroups[1].PackageProducts.Select(q => q.IsRequired));
 
-            // CounterMain adds the required dishes; placing the new line (SetObvevik(false, false)) takes 2 × 1 chicken off.
+            // CounterMain adds the required dishes; placing the new line (SetSoldOut(false, false)) takes 2 × 1 chicken off.
             line.PackageProducts.AddRange(group.Where(q => q.IsRequired));
             line.IsNew = true;
-            line.SetObvevik(false, false);
-            Assert.Equal(8m, chicken.QuantityOfObvevik);
+            line.SetSoldOut(false, false);
+            Assert.Equal(8m, chicken.QuantityOfSoldOut);
             line.IsNew = false;
-            line.SetObvevik(false, false);
-            line.SetObvevik(true, false);
-            Assert.Equal(10m, chicken.QuantityOfObvevik);
+            line.SetSoldOut(false, false);
+            line.SetSoldOut(true, false);
+            Assert.Equal(10m, chicken.QuantityOfSoldOut);
         }
 
         [Fact]

@@ -71,12 +71,12 @@ namespace MelveLor.Tests.Synchronize
         public void Only_fetched_products_with_zero_stock_keep_the_cached_stock()
         {
             // UpdateGlobal runs on the dispatcher in the program, so it is called directly here.
-            Global.Setting.Products = new List<Product> { new Product { OnlineId = 1, TotalQuantityOfObvevik = 4 }, new Product { OnlineId = 2, TotalQuantityOfObvevik = 3 } };
-            var fetched = new List<Product> { new Product { OnlineId = 1 }, new Product { OnlineId = 2, TotalQuantityOfObvevik = 5 } };
+            Global.Setting.Products = new List<Product> { new Product { OnlineId = 1, TotalQuantityOfSoldOut = 4 }, new Product { OnlineId = 2, TotalQuantityOfSoldOut = 3 } };
+            var fetched = new List<Product> { new Product { OnlineId = 1 }, new Product { OnlineId = 2, TotalQuantityOfSoldOut = 5 } };
 
             typeof(SyncProduct).GetMethod("UpdateGlobal", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new SyncProduct(), new object[] { fetched });
 
-            Assert.Equal(new decimal[] { 4, 5 }, Global.Setting.Products.Select(q => q.TotalQuantityOfObvevik));
+            Assert.Equal(new decimal[] { 4, 5 }, Global.Setting.Products.Select(q => q.TotalQuantityOfSoldOut));
         }
 
         [Fact]

@@ -20,9 +20,9 @@ namespace MelveLor.View.Counter
         private readonly ProductItemController controller;
         private double? designWidth;
 
-        public ProductItem(bool onObvevik)
+        public ProductItem(bool onSoldOut)
         {
-            this.DataContext = controller = new ProductItemController(this, onObvevik);
+            this.DataContext = controller = new ProductItemController(this, onSoldOut);
             this.Content = new ProductWithImageItem();
             this.SetBinding(WithoutImageProperty, new Binding("WithoutImage") { Source = Global.Setting, Mode = BindingMode.OneWay });
             controller.UpdateDelay();

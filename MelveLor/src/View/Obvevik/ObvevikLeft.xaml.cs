@@ -8,18 +8,18 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace MelveLor.View.Obvevik
+namespace MelveLor.View.SoldOut
 {
     /// <summary>
-    /// ObvevikLeft.xaml 的交互逻辑。
+    /// SoldOutLeft.xaml 的交互逻辑。
     /// </summary>
-    public partial class ObvevikLeft : UserControl
+    public partial class SoldOutLeft : UserControl
     {
-        public ObvevikLeft()
+        public SoldOutLeft()
         {
             this.InitializeComponent();
 
-            this.DataContext = controller = new ViewModel.Obvevik.ObvevikLeftController(this);
+            this.DataContext = controller = new ViewModel.SoldOut.SoldOutLeftController(this);
             this.Loaded += OnLoaded;
             dr.Refresh = BeginRefresh;
         }
@@ -30,7 +30,7 @@ namespace MelveLor.View.Obvevik
         public Action<Product> Clear { get; set; }
         public Action<IEnumerable<Product>> ClearAll { get; set; }
         public Action<string> Search { get; set; }
-        ViewModel.Obvevik.ObvevikLeftController controller { get; }
+        ViewModel.SoldOut.SoldOutLeftController controller { get; }
 
         #endregion
 
@@ -53,7 +53,7 @@ namespace MelveLor.View.Obvevik
             var value = new Tuple<bool, ResultInfo<Tuple<int, bool>>>(false, result);
 
             // Everything is fetched in one call, so the result reports the end as reached.
-            var tempResult = DataSynchronize.Instance.SyncProduct.GetObvevikAndUpdate();
+            var tempResult = DataSynchronize.Instance.SyncProduct.GetSoldOutAndUpdate();
             result.IsSucc = tempResult.IsSucc;
             result.Msg = tempResult.Msg;
             if (tempResult.IsSucc) result.Data = new Tuple<int, bool>(tempResult.Data.Count, true);
@@ -65,7 +65,7 @@ namespace MelveLor.View.Obvevik
                 {
                     Controls.TextPrompt.Show(a.Msg);
                 }
-                else controller.Products = new ObservableCollection<Product>(Selvania.Common.Global.Setting.Products.Where(q => q.IsObvevik || q.QuantityOfObvevik > 0 || q.TotalQuantityOfObvevik > 0));
+                else controller.Products = new ObservableCollection<Product>(Selvania.Common.Global.Setting.Products.Where(q => q.IsSoldOut || q.QuantityOfSoldOut > 0 || q.TotalQuantityOfSoldOut > 0));
             }, tempResult);
 
             return new Tuple<bool, ResultInfo<Tuple<int, bool>>>(token.IsCancellationRequested, result);

@@ -20,12 +20,12 @@ using System.Linq.Expressions;
 using System.Windows.Threading;
 using MelveLor.View.More.Synchronize;
 
-namespace MelveLor.View.Obvevik
+namespace MelveLor.View.SoldOut
 {
     /// <summary>
     /// 沽清
     /// </summary>
-    public partial class ObvevikMain : UserControl
+    public partial class SoldOutMain : UserControl
     {
         /// <summary>
         /// One panel per first-level category id, filled in SetDisplay, so returning to a category
@@ -33,7 +33,7 @@ namespace MelveLor.View.Obvevik
         /// </summary>
         Dictionary<int, ProductPanel> ctrls = new Dictionary<int, ProductPanel>();
 
-        public ObvevikMain()
+        public SoldOutMain()
         {
             InitializeComponent();
 
@@ -44,11 +44,11 @@ namespace MelveLor.View.Obvevik
             category_second.Selected += OnCategorySelectedOfSecond;
             category_second.Add += OnCategoryAddOfSecond;
 
-            obvevik_left.Modify = (product) => { SetObvevik(product); };
-            obvevik_left.Clear = (product) => { ClearObvevik(product); };
-            obvevik_left.ClearAll = (products) => { ClearAllObvevik(products); };
+            sold_out_left.Modify = (product) => { SetSoldOut(product); };
+            sold_out_left.Clear = (product) => { ClearSoldOut(product); };
+            sold_out_left.ClearAll = (products) => { ClearAllSoldOut(products); };
 
-            obvevik_left.Search = (search) => { Search(search); };
+            sold_out_left.Search = (search) => { Search(search); };
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)
@@ -116,7 +116,7 @@ namespace MelveLor.View.Obvevik
             return new ProductPanel { CategoryIdOfFirst = category_first.CategoryId, CategoryIdOfSecond = category_second.CategoryId };
         }
 
-        private void SetObvevik(Product product)
+        private void SetSoldOut(Product product)
         {
             // A null product or one with OnlineId 0 opens product creation instead of the quantity
             // keypad.
@@ -138,20 +138,20 @@ namespace MelveLor.View.Obvevik
                 return;
             }
 
-            new KeypadOfNumber(product.QuantityOfObvevik)
+            new KeypadOfNumber(product.QuantityOfSoldOut)
             {
                 Confirm = val =>
                 {
-                    ConfirmSetObvevik(product, val);
+                    ConfirmSetSoldOut(product, val);
                 },
                 Verify = (val) =>
                 {
-                    return VerifySetObvevik(product, val);
+                    return VerifySetSoldOut(product, val);
                 },
             }.Show();
         }
 
-        private ResultInfo<bool> VerifySetObvevik(Product product, decimal val)
+        private ResultInfo<bool> VerifySetSoldOut(Product product, decimal val)
         {
             ResultInfo<bool> result = new ResultInfo<bool>();
 
@@ -177,7 +177,7 @@ namespace MelveLor.View.Obvevik
             return result;
         }
 
-        private void ConfirmSetObvevik(Product product, decimal val)
+        private void ConfirmSetSoldOut(Product product, decimal val)
         {
             // The service call runs off the UI thread; the product and list change only on the
             // dispatcher, after success.
@@ -199,23 +199,23 @@ namespace MelveLor.View.Obvevik
                         return;
                     }
 
-                    product.IsObvevik = true;
-                    product.QuantityOfObvevik = product.TotalQuantityOfObvevik = val;
-                    obvevik_left.AddProduct(product);
+                    product.IsSoldOut = true;
+                    product.QuantityOfSoldOut = product.TotalQuantityOfSoldOut = val;
+                    sold_out_left.AddProduct(product);
                 });
             });
         }
 
-        private void ClearObvevik(Product product)
+        private void ClearSoldOut(Product product)
         {
-            ClearAllObvevik(new List<Product>() { product });
+            ClearAllSoldOut(new List<Product>() { product });
         }
 
         /// <summary>
         /// One request per product. The list is enumerated again by Count(), so it must yield the
         /// same items each time; an empty list counts as success.
         /// </summary>
-        private void ClearAllObvevik(IEnumerable<Product> products)
+        private void ClearAllSoldOut(IEnumerable<Product> products)
         {
             ThreadHelper.CreateThread(() =>
             {
@@ -252,9 +252,9 @@ namespace MelveLor.View.Obvevik
 
                     foreach (var product in result.Data)
                     {
-                        product.IsObvevik = false;
-                        product.QuantityOfObvevik = product.TotalQuantityOfObvevik = 0;
-                        obvevik_left.RemoveProduct(product);
+                        product.IsSoldOut = false;
+                        product.QuantityOfSoldOut = product.TotalQuantityOfSoldOut = 0;
+                        sold_out_left.RemoveProduct(product);
                     }
                 });
             });
@@ -286,7 +286,7 @@ namespace MelveLor.View.Obvevik
                 // A single match goes straight to its quantity keypad without showing the panel.
                 if (result.Data.Item1 == 1)
                 {
-                    SetObvevik(panel.Products[0]);
+                    SetSoldOut(panel.Products[0]);
                     return;
                 }
 
@@ -300,10 +300,10 @@ namespace MelveLor.View.Obvevik
 
         private void ProductSelected_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            // A missing or non-Product parameter becomes null, which SetObvevik treats as the
+            // A missing or non-Product parameter becomes null, which SetSoldOut treats as the
             // add-product tile.
             var product = e.Parameter as Product;
-            SetObvevik(product);
+            SetSoldOut(product);
         }
     }
 }

@@ -10,7 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
-namespace MelveLor.View.Obvevik
+namespace MelveLor.View.SoldOut
 {
     /// <summary>
     /// ProductPanel.xaml 的交互逻辑。

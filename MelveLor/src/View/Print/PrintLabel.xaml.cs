@@ -2,7 +2,7 @@ using Selvania.Common;
 using Selvania.Model;
 using MelveLor.View.Controls;
 using MelveLor.View.Counter;
-using MelveLor.View.Obvevik;
+using MelveLor.View.SoldOut;
 using MelveLor.View.More.Synchronize;
 using System.Collections.Generic;
 using System.Linq;

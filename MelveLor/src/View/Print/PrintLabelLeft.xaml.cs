@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Selvania.Model;
-using MelveLor.View.Obvevik;
+using MelveLor.View.SoldOut;
 using MelveLor.View.Login;
 using MelveLor.View.Controls;
 using MelveLor.ViewModel.Print;

@@ -590,7 +590,7 @@ namespace MelveLor.ViewModel.Counter
                         {
                             ele.StatusOfReturn = 2;
                             order.Products.Add(ele);
-                            ele.SetObvevik(true, false);
+                            ele.SetSoldOut(true, false);
                         }
 
                         CounterMain.Instance.UpdateTable();
@@ -934,7 +934,7 @@ namespace MelveLor.ViewModel.Counter
         {
             foreach (SettleOfProduct ele in this.Order.Products)
             {
-                ele.SetObvevik(false, false);
+                ele.SetSoldOut(false, false);
             }
 
             this.Print(order_place);

@@ -29,17 +29,17 @@ namespace MelveLor.ViewModel.Counter
         private decimal soldOutValue;
         private decimal countOfShopping;
         private ProductItem productItem;
-        private bool onObvevik;
+        private bool onSoldOut;
 
         /// <summary>
         /// 构造函数
         /// </summary>
         /// <param name="productItem">其他视图</param>
-        /// <param name="onObvevik">当前页是否为沽清页</param>
-        public ProductItemController(ProductItem productItem, bool onObvevik = false)
+        /// <param name="onSoldOut">当前页是否为沽清页</param>
+        public ProductItemController(ProductItem productItem, bool onSoldOut = false)
         {
             this.productItem = productItem;
-            this.onObvevik = onObvevik;
+            this.onSoldOut = onSoldOut;
         }
 
         #region Property
@@ -273,26 +273,26 @@ namespace MelveLor.ViewModel.Counter
             }
             // A product that is not in the cart gets the default Value, which is 0.
             CountOfShopping = Global.Setting.ProductsOfShopping.FirstOrDefault(q => q.Key == Product.OnlineId).Value;
-            // Only products that CanObvevik accepts get a remaining count.
-            var obvevik = DataHelper.CanObvevik(Product.OnlineId);
-            if (obvevik)//可以在沽清中显示，执行沽清business
+            // Only products that CanSoldOut accepts get a remaining count.
+            var soldOut = DataHelper.CanSoldOut(Product.OnlineId);
+            if (soldOut)//可以在沽清中显示，执行沽清business
             {
-                if (Product.IsObvevik)
+                if (Product.IsSoldOut)
                 {//自动沽清
                     SoldOutLabel = "沽清";
-                    ImageOfSoldOut = PublicResources.ImageOfObvevik;
+                    ImageOfSoldOut = PublicResources.ImageOfSoldOut;
                     // With 10 allowed and 3 already in the cart, 7 remain.
-                    SoldOutValue = Product.QuantityOfObvevik - CountOfShopping;
+                    SoldOutValue = Product.QuantityOfSoldOut - CountOfShopping;
                 }
                 else
                 {//库存
                     SoldOutLabel = "库";
-                    ImageOfSoldOut = PublicResources.ImageOfSoldOut;
+                    ImageOfSoldOut = PublicResources.ImageOfOutOfStock;
                     SoldOutValue = Product.QuantityOfStock - CountOfShopping;
                 }
                 // The overlay shows only when nothing remains, and it is always hidden on the
-                // obvevik page itself.
-                if (onObvevik || SoldOutValue > 0)
+                // sold-out page itself.
+                if (onSoldOut || SoldOutValue > 0)
                     VisibilityOfSoldOut = Visibility.Hidden;
                 else
                     VisibilityOfSoldOut = Visibility.Visible;

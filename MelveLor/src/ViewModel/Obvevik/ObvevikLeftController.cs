@@ -1,26 +1,26 @@
-namespace MelveLor.ViewModel.Obvevik
+namespace MelveLor.ViewModel.SoldOut
 {
     using System.Collections.ObjectModel;
     using System.Linq;
     using System.Windows.Input;
     using Selvania.Model;
     using MelveLor.Command;
-    using MelveLor.View.Obvevik;
+    using MelveLor.View.SoldOut;
 
     /// <summary>
     /// 沽清左侧控制器：已沽清的商品，修改、取消、全部取消、搜索
     /// </summary>
-    public sealed class ObvevikLeftController : ViewModelBase
+    public sealed class SoldOutLeftController : ViewModelBase
     {
         /// <summary>
         /// 构造函数
         /// </summary>
-        public ObvevikLeftController(ObvevikLeft element)
+        public SoldOutLeftController(SoldOutLeft element)
         {
             this.element = element;
         }
 
-        private ObvevikLeft element;
+        private SoldOutLeft element;
 
         /// <summary>
         /// 已沽清的商品

@@ -212,7 +212,7 @@ namespace MelveLor.View.More.Synchronize
         /// 获取产品列表并更新缓存
         /// </summary>
         /// <returns></returns>
-        public ResultInfo<List<Product>> GetObvevikAndUpdate()
+        public ResultInfo<List<Product>> GetSoldOutAndUpdate()
         {
             var result = ProductService.GetSelectList(Global.Setting.Token);
             if (result.IsSucc)
@@ -237,16 +237,16 @@ namespace MelveLor.View.More.Synchronize
 
             // Incoming products with zero stock that match by OnlineId a cached one with positive
             // stock take the cached quantity; the others keep their fresh stock.
-            if (products.Any(q => q.TotalQuantityOfObvevik == 0))//存在库存数量为 0 的产品
+            if (products.Any(q => q.TotalQuantityOfSoldOut == 0))//存在库存数量为 0 的产品
             {
-                var list = Global.Setting.Products.Where(q => q.TotalQuantityOfObvevik > 0).ToList();//已有库存(数量大于0)
+                var list = Global.Setting.Products.Where(q => q.TotalQuantityOfSoldOut > 0).ToList();//已有库存(数量大于0)
                 if (list.Count > 0)
                 {
                     foreach (var item in products)
                     {
                         var temp = list.FirstOrDefault(q => q.OnlineId == item.OnlineId);
-                        if (temp != null && item.TotalQuantityOfObvevik == 0)
-                            item.TotalQuantityOfObvevik = temp.TotalQuantityOfObvevik;
+                        if (temp != null && item.TotalQuantityOfSoldOut == 0)
+                            item.TotalQuantityOfSoldOut = temp.TotalQuantityOfSoldOut;
                     }
                 }
             }
