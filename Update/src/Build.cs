@@ -42,7 +42,7 @@ namespace Update {
             /// 异步操作
             ThreadPool.QueueUserWorkItem((state) => {
                 var dic = new Dictionary<string, string>();
-                this.GetMD5(new DirectoryInfo(this.folder), ref dic);
+                this.BuildPackage(new DirectoryInfo(this.folder), ref dic);
                 this.BuildXml(dic);
                 this.Dispatcher.Invoke(new Action(() => {
                     this.txt_tips.Text = "update.xml文件已生成";
@@ -53,7 +53,7 @@ namespace Update {
         /// <summary>
         /// 遍历文件夹生成更新包并记录文件夹下所有文件的哈希值
         /// </summary>
-        private void GetMD5(DirectoryInfo dir, ref Dictionary<string, string> dic) {
+        private void BuildPackage(DirectoryInfo dir, ref Dictionary<string, string> dic) {
             foreach (var fi in dir.GetFiles()) {
                 if (!this.ignore_files.Any(q => { return this.folder + q == fi.FullName; })) {
                     // The key is the relative path plus ".xml". For example, "D:\App\bin\a.dll"
@@ -66,16 +66,16 @@ namespace Update {
                     File.Copy(fi.FullName, this.folder_update + substr, true);
 
                     /// 写入xml
-                    var md5str = FileHelper.GetFileMD5(fi);
+                    var hash = FileHelper.GetFileHash(fi);
                     // Add throws on a duplicate key. Each file is visited once, so keys stay
                     // unique.
-                    dic.Add(substr, md5str);
+                    dic.Add(substr, hash);
                 }
             }
             foreach (var di in dir.GetDirectories()) {
                 // An ignored directory skips its whole subtree.
                 if (!this.ignore_dirs.Any(q => { return this.folder + q == di.FullName; })) {
-                    this.GetMD5(di, ref dic);
+                    this.BuildPackage(di, ref dic);
                 }
             }
         }

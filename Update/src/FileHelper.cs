@@ -31,13 +31,12 @@ namespace Update {
         /// </summary>
         /// <param name="file">要获取文件</param>
         /// <returns>文件哈希值</returns>
-        public static string GetFileMD5(FileInfo file) {
+        public static string GetFileHash(FileInfo file) {
             // The parameterless Create() returns the configured default algorithm. Hashes only
             // compare equal when both were made with the same setup.
             var hash = HashAlgorithm.Create();
             using (var stream = file.OpenRead()) {
-                var md5str = BitConverter.ToString(hash.ComputeHash(stream));
-                return md5str;    //哈希字符串1A-B2-34-9F
+                return BitConverter.ToString(hash.ComputeHash(stream));    //哈希字符串1A-B2-34-9F
             }
         }
 
@@ -49,7 +48,7 @@ namespace Update {
         /// <returns>true/false</returns>
         public static bool CompareFile(FileInfo s_file, FileInfo t_file) {
             // Reads both files in full. Both files must exist.
-            return GetFileMD5(s_file) == GetFileMD5(t_file);
+            return GetFileHash(s_file) == GetFileHash(t_file);
         }
 
 
@@ -104,7 +103,7 @@ namespace Update {
                             callback(new Tuple<bool, double>(false, 0));
                             return;
                         }
-                        var progress = (double)read_length / (double)total_length;
+                        var progress = (double)read_length / total_length;
                         callback(new Tuple<bool, double>(true, progress));
                         cycle();
                     }), null);

@@ -25,14 +25,14 @@ namespace Update {
         /// progress 1.
         /// </summary>
         private int locker; /// 0: 解锁；1: 上锁
-        private bool flag;
+        private bool restore;
 
         /// <summary>
-        /// flag true restores from the backup. false backs up and then updates.
+        /// restore true restores from the backup. false backs up and then updates.
         /// </summary>
-        public Replace(bool flag = false) {
+        public Replace(bool restore = false) {
             this.InitializeComponent();
-            this.flag = flag;
+            this.restore = restore;
             this.Loaded += new RoutedEventHandler(OnLoaded);
         }
 
@@ -53,7 +53,7 @@ namespace Update {
         ///--------------------------------------------------------------------------------
         private void OnLoaded(object sender, RoutedEventArgs e) {
             /// 还原
-            if (flag) {
+            if (restore) {
                 this.run_title.Text = "正在还原：";
                 // Copy work runs on a pool thread so the window stays responsive. UI changes go
                 // through the dispatcher.

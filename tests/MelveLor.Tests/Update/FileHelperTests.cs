@@ -35,15 +35,15 @@ namespace MelveLor.Tests.Update {
         }
 
         [Fact]
-        public void GetFileMD5_equal_files_equal_hashes_in_dashed_hex_and_different_files_differ() {
+        public void GetFileHash_equal_files_equal_hashes_in_dashed_hex_and_different_files_differ() {
             var a = this.Write("a.bin", new byte[] { 1, 2, 3 });
             var b = this.Write("b.bin", new byte[] { 1, 2, 3 });
             var c = this.Write("c.bin", new byte[] { 1, 2, 4 });
 
-            var hash = FileHelper.GetFileMD5(a);
+            var hash = FileHelper.GetFileHash(a);
             Assert.Matches(new Regex("^[0-9A-F]{2}(-[0-9A-F]{2})+$"), hash);
-            Assert.Equal(hash, FileHelper.GetFileMD5(b));
-            Assert.NotEqual(hash, FileHelper.GetFileMD5(c));
+            Assert.Equal(hash, FileHelper.GetFileHash(b));
+            Assert.NotEqual(hash, FileHelper.GetFileHash(c));
         }
 
         [Fact]
