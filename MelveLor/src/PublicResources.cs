@@ -502,7 +502,7 @@ namespace MelveLor
         /// <summary>
         /// 沽清图片
         /// </summary>
-        public static BitmapImage ImageOfSoldOut { get; } = new BitmapImage(new Uri("/image/outofsomething/已沽清.png", UriKind.Relative));
+        public static BitmapImage ImageOfSoldOut { get; } = new BitmapImage(new Uri("/image/Counter/已沽清.png", UriKind.Relative));
 
 
         /// <summary>
