@@ -95,10 +95,10 @@ namespace Selvania.DAL
             {
                 var sb = new StringBuilder();
                 sb.Append("/api/TakeOutFood/GetTakeOutPageList?key=" + token);
-                // The enums are cast to int so their numeric values are sent. Formatting them
-                // directly would send member names.
+                // The enum is cast to int so its numeric value is sent. Formatting it directly
+                // would send the member name.
                 sb.Append("&takeOutFoodType=" + (int)queryModel.TakeOutFoodType);
-                sb.Append("&meiTuanStatus=" + (int)queryModel.MeiTuanStatus);
+                sb.Append("&meiTuanStatus=" + queryModel.MeiTuanStatus);
                 sb.Append("&pageIndex=" + queryModel.pageIndex);
                 sb.Append("&pageSize=" + queryModel.pageSize);
                 // Search text and dates come from user input and are escaped. The page numbers are
@@ -174,9 +174,7 @@ namespace Selvania.DAL
 
                 // The cast requires values to be a JSON object. An array or a plain value throws
                 // InvalidCastException, which ends in the catch with the generic error message.
-                var model = ((JObject)checkRet.values).ToObject<TakeOutFoodOrderInfoAPIModel>();
-
-                result.Data = model;
+                result.Data = ((JObject)checkRet.values).ToObject<TakeOutFoodOrderInfoAPIModel>();
                 result.IsSucc = true;
 
                 return result;
@@ -498,9 +496,7 @@ namespace Selvania.DAL
                     return result;
                 }
 
-                var order = ((JObject)checkRet.values).ToObject<order_list>();
-
-                result.Data = order;
+                result.Data = ((JObject)checkRet.values).ToObject<order_list>();
                 result.IsSucc = true;
 
                 return result;
@@ -585,9 +581,7 @@ namespace Selvania.DAL
                     return result;
                 }
 
-                var lstModel = ((JObject)checkRet.values).ToObject<without_list>();
-
-                result.Data = lstModel;
+                result.Data = ((JObject)checkRet.values).ToObject<without_list>();
                 result.IsSucc = true;
 
                 return result;

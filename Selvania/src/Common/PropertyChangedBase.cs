@@ -22,9 +22,9 @@ namespace Selvania.Common
         protected const string TipNull = "没有可打印或保存的内容";
 
         /// <summary>
-        /// 提示：请先选择
+        /// 提示：请先选择分类
         /// </summary>
-        protected const string TipTip = "请先选择分类";
+        protected const string TipSelectCategory = "请先选择分类";
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -72,7 +72,7 @@ namespace Selvania.Model
     }
 
     /// <summary>
-    /// 餐台的使用状态（Free、Empty、未审慎 同为空闲）
+    /// 餐台的使用状态
     /// </summary>
     public enum EnumTableUsingState
     {
@@ -80,8 +80,6 @@ namespace Selvania.Model
         /// 空闲
         /// </summary>
         Free = 0,
-        Empty = 0,
-        未审慎 = 0,
         /// <summary>
         /// 已开台，未点菜
         /// </summary>
@@ -89,7 +87,7 @@ namespace Selvania.Model
         /// <summary>
         /// 已点菜
         /// </summary>
-        在审慎 = 2,
+        已点菜 = 2,
         /// <summary>
         /// 结账中
         /// </summary>

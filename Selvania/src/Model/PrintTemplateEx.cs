@@ -66,7 +66,7 @@ namespace Selvania.Model
         /// <summary>
         /// 换台、并台单（模板存于“换台单”）
         /// </summary>
-        public static PageInfo ToChangeChannelsTemplete(this ChangeTableTemplateData data, bool isDefault = false)
+        public static PageInfo ToChangeTableTemplete(this ChangeTableTemplateData data, bool isDefault = false)
         {
             return NewPage(80)
                 .Text("Title", data.Title, true, true)

@@ -36,7 +36,7 @@ namespace Selvania.Model
         /// </summary>
         public static PrinterTemplateData ToPrinterTemplateData(this order_list order, UserInfo user, Member member)
         {
-            var data = ((OrderModel)order).ToPrinterTemplateData(user);
+            var data = order.ToPrinterTemplateData(user);
             data.TableNo = order.sv_table_name;
             data.Phone = order.recipient_phone;
             data.Address = order.recipient_address;

@@ -13,7 +13,7 @@ namespace MelveLor.Tests.DAL
             var info = CateringService.GetCashierRegionTableInfo(Key).Data;
             Assert.Equal(new[] { "大厅", "包间" }, info.CateringRegionList.Select(q => q.sv_region_name));
             var table = info.CateringTablePageList.Single(q => q.sv_table_id == 1);
-            Assert.Equal((EnumTableUsingState.在审慎, 76m, 2), (table.sv_table_using_state, table.total_money, table.without_list.prlist.Count));
+            Assert.Equal((EnumTableUsingState.已点菜, 76m, 2), (table.sv_table_using_state, table.total_money, table.without_list.prlist.Count));
             Assert.Null(info.CateringTablePageList.Single(q => q.sv_table_id == 2).without_list);
         }
 
@@ -22,7 +22,7 @@ namespace MelveLor.Tests.DAL
         {
             Assert.True(Operate(1, EnumOperateCateringTable.换台, 2).IsSucc);
             Assert.Equal(101, OrderService.GetGuandanmModelByTableId(Key, 2, 0).Data.sv_without_list_id);
-            Assert.Equal(new[] { EnumTableUsingState.Free, EnumTableUsingState.在审慎 }, new[] { State(1), State(2) });
+            Assert.Equal(new[] { EnumTableUsingState.Free, EnumTableUsingState.已点菜 }, new[] { State(1), State(2) });
             Assert.Equal("换台失败：目标餐台正在使用", Operate(3, EnumOperateCateringTable.换台, 2).Msg);
 
             Assert.True(CateringService.AndCateringTable(Key, 102, 2).IsSucc);

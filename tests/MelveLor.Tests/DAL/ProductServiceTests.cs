@@ -56,7 +56,7 @@ namespace MelveLor.Tests.DAL
             Assert.Equal(new long[] { 1, 4 }, held.prlist.Select(q => q.product_id));
             Assert.Equal(0.5m, ProductService.GetSelectList(Key).Data.Single().QuantityOfSoldOut);
             var table = CateringService.GetCashierRegionTableInfo(Key).Data.CateringTablePageList.Single(q => q.sv_table_id == 2);
-            Assert.Equal((EnumTableUsingState.在审慎, 3), (table.sv_table_using_state, table.sv_table_use_number));
+            Assert.Equal((EnumTableUsingState.已点菜, 3), (table.sv_table_using_state, table.sv_table_use_number));
         }
 
         [Fact]

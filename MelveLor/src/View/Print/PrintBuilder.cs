@@ -410,7 +410,7 @@ namespace MelveLor.View.Print
                 PageInfo = PrinterTemplateData.ToTemplate(PrinterTemplateType);
             else if (ChangeTableTemplateData != null)
                 //打印机转台模板数据转换
-                PageInfo = ChangeTableTemplateData.ToChangeChannelsTemplete();
+                PageInfo = ChangeTableTemplateData.ToChangeTableTemplete();
             else if (MemberTemplateData != null)
                 //打印机会员模板数据转换
                 PageInfo = MemberTemplateData.ToTopUpTemplete();

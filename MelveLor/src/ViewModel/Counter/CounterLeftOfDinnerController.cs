@@ -267,7 +267,7 @@ namespace MelveLor.ViewModel.Counter
                         case EnumTableUsingState.已开台:
                             this.Status = 1;
                             break;
-                        case EnumTableUsingState.在审慎:
+                        case EnumTableUsingState.已点菜:
                             this.Status = this.Order.IsAddNew ? 4 : 3;
                             break;
                         default:
@@ -465,7 +465,7 @@ namespace MelveLor.ViewModel.Counter
                     {
                         TextPrompt.Show("操作成功", 1000);
                         PublicResources.SendSocket("common_by_shop_refresh_desk_server");
-                        this.Table.sv_table_using_state = EnumTableUsingState.未审慎;
+                        this.Table.sv_table_using_state = EnumTableUsingState.Free;
                         DiningTable.Instance.ReLoad();
                         MainWindow.Instance.Select("餐台");
                     }
@@ -478,7 +478,7 @@ namespace MelveLor.ViewModel.Counter
         /// </summary>
         private void CopyTable()
         {
-            new TablePicker { UsingState = EnumTableUsingState.在审慎, Picked = this.PickedOfCopyTable }.Show();
+            new TablePicker { UsingState = EnumTableUsingState.已点菜, Picked = this.PickedOfCopyTable }.Show();
         }
 
         /// <summary>
@@ -683,7 +683,7 @@ namespace MelveLor.ViewModel.Counter
                 TextPrompt.Show("不能并台", 1000);
                 return;
             }
-            new TablePicker { UsingState = EnumTableUsingState.在审慎, ExcludeIds = new List<int> { this.Table.sv_table_id }, Picked = this.PickedOfMarge }.Show();
+            new TablePicker { UsingState = EnumTableUsingState.已点菜, ExcludeIds = new List<int> { this.Table.sv_table_id }, Picked = this.PickedOfMarge }.Show();
         }
 
         /// <summary>
@@ -730,7 +730,7 @@ namespace MelveLor.ViewModel.Counter
                 TextPrompt.Show("不能换台", 1000);
                 return;
             }
-            new TablePicker { UsingState = EnumTableUsingState.未审慎, Picked = this.PickedOfChange }.Show();
+            new TablePicker { UsingState = EnumTableUsingState.Free, Picked = this.PickedOfChange }.Show();
         }
         /// <summary>
         /// 选中餐台

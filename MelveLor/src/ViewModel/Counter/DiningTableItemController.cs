@@ -35,7 +35,7 @@ namespace MelveLor.ViewModel.Counter
                 case EnumTableUsingState.已开台:
                     this.Image = PublicResources.ImageOfTable;
                     break;
-                case EnumTableUsingState.在审慎:
+                case EnumTableUsingState.已点菜:
                     this.Image = PublicResources.ImageOfOrder;
                     break;
                 case EnumTableUsingState.结账:

@@ -121,7 +121,7 @@ namespace MelveLor.ViewModel.Counter
             new TablePicker()
             {
                 // Only empty tables are offered as targets.
-                UsingState = EnumTableUsingState.Empty,
+                UsingState = EnumTableUsingState.Free,
                 Picked = this.ChangeTable,
             }.Show();
         }

@@ -98,7 +98,7 @@ namespace MelveLor.ViewModel.Print
                     else if (type == PrinterTemplateType.充值打印单)
                         PageInfo = mtd.ToTopUpTemplete(is_default);
                     else if (type == PrinterTemplateType.换台单)
-                        PageInfo = cttd.ToChangeChannelsTemplete(is_default);
+                        PageInfo = cttd.ToChangeTableTemplete(is_default);
                     else
                     {
                         switch (type)

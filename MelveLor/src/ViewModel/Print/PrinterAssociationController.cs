@@ -144,7 +144,7 @@ namespace MelveLor.ViewModel.Print
             var categorys = this.CategoryList.Where(q => (bool)q["IsSelected"]).ToList();
             if (categorys.Count == 0)
             {
-                TextPrompt.Show(TipTip, 1000);
+                TextPrompt.Show(TipSelectCategory, 1000);
                 return;
             }
             var loading = new Loading();
