@@ -82,7 +82,7 @@ namespace MelveLor
         /// <summary>
         /// 新订单提示音
         /// </summary>
-        public void Mp3Player()
+        public void PlayNewOrderSound()
         {
             DispatcherHelper.BeginInvoke(() => new Player.Mp3Player().Play("neworder.mp3"));
         }
@@ -90,7 +90,7 @@ namespace MelveLor
         /// <summary>
         /// 接单提示音
         /// </summary>
-        public void Mp3PlayerJiedan()
+        public void PlayJiedanSound()
         {
             DispatcherHelper.BeginInvoke(() => new Player.Mp3Player().Play("jiedan.mp3"));
         }

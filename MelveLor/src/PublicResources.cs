@@ -125,9 +125,9 @@ namespace MelveLor
                     }
                 });
 
-                socket.On("common_by_android_refresh_Switch", (data2) =>
+                socket.On("common_by_android_refresh_Switch", (data) =>
                 {
-                    if (data2 != null)
+                    if (data != null)
                     {
                         #region 外卖自动接单
 
@@ -144,10 +144,9 @@ namespace MelveLor
                         {
                             DispatcherHelper.BeginInvoke(() => { View.Counter.DiningTable.Instance.ReLoad(); });
                         }
-                        MainWindow.Instance.Mp3Player();
+                        MainWindow.Instance.PlayNewOrderSound();
                         //先打印信息
-                        var result = listResult.Data;
-                        foreach (var item in result)
+                        foreach (var item in listResult.Data)
                         {
                             //查询信息
                             ResultInfo<TakeOutFoodOrderInfoAPIModel> info = OrderService.GetTakeOutFoodAPIInfoByOrderId(Global.Setting.Token, item.order_id);
@@ -221,9 +220,9 @@ namespace MelveLor
                 // This branches on the same auto-accept setting as the handler above. When it is
                 // off, orders are only fetched to sound an alert, refresh the tables and log, and
                 // nothing is printed.
-                socket.On("lanralor_Catering_PcOrPhone_Switch", (data2) =>
+                socket.On("lanralor_Catering_PcOrPhone_Switch", (message) =>
                 {
-                    if (data2 != null)
+                    if (message != null)
                     {
                         var isAutoOrderPrint = DataHelper.GetUserConfigIsEnable("CateringOnlineIsAutoOrderAndPrint", "CateringOnlineIsAutoOrderAndPrint", true);
                         if (!isAutoOrderPrint)
@@ -232,7 +231,7 @@ namespace MelveLor
                             var listResult = OrderService.GetMobileOrderListPrintByUserId(Global.Setting.Token, false);
                             if (listResult.IsSucc && listResult.Data.Count > 0)
                             {
-                                MainWindow.Instance.Mp3Player();
+                                MainWindow.Instance.PlayNewOrderSound();
                                 if (View.Counter.DiningTable.Instance != null)
                                 {
                                     DispatcherHelper.BeginInvoke(() => { View.Counter.DiningTable.Instance.ReLoad(); });
@@ -299,14 +298,14 @@ namespace MelveLor
                                 Print(listResult_jiesuan.Data, "", true);
                             }
                             #region 外卖自动接单
-                            var listResult2 = OrderService.GetMobileOrderListPrintByUserId(Global.Setting.Token, true);
-                            if (listResult2.IsSucc && listResult2.Data.Count > 0)
+                            var listResult_mobile = OrderService.GetMobileOrderListPrintByUserId(Global.Setting.Token, true);
+                            if (listResult_mobile.IsSucc && listResult_mobile.Data.Count > 0)
                             {
                                 if (View.Counter.DiningTable.Instance != null)
                                 {
                                     DispatcherHelper.BeginInvoke(() => { View.Counter.DiningTable.Instance.ReLoad(); });
                                 }
-                                var data = listResult2.Data;
+                                var data = listResult_mobile.Data;
                                 AppLogger.Info("自动接单，订单数量：" + data.Count);
                                 // Every order falls into exactly one of two lists. Orders with a
                                 // recipient phone get the full takeaway set: takeaway, delivery,
@@ -316,7 +315,7 @@ namespace MelveLor
 
                                 if (listAutoOrder != null && listAutoOrder.Count > 0)
                                 {
-                                    MainWindow.Instance.Mp3Player();
+                                    MainWindow.Instance.PlayNewOrderSound();
                                     DispatcherHelper.Invoke(() =>
                                     {
 
@@ -385,7 +384,7 @@ namespace MelveLor
 
                                 if (listNotAutoOrder != null && listNotAutoOrder.Count > 0)
                                 {
-                                    MainWindow.Instance.Mp3PlayerJiedan();
+                                    MainWindow.Instance.PlayJiedanSound();
 
                                     //宾客单
                                     Print(listNotAutoOrder);

@@ -21,7 +21,7 @@ namespace MelveLor.Command
             // set.
             if (AssociatedObject == null || !AssociatedObject.IsEnabled || Command == null) return;
             // In this mode the trigger's argument is passed on and CanExecute is asked on every
-            // event. In the other mode CommandParameter is used; IsEnable keeps the element's
+            // event. In the other mode CommandParameter is used; UpdateIsEnabled keeps the element's
             // IsEnabled in step, but with IgnoreEnable it does not, so CanExecute is asked here too.
             if (PassEventArgsToCommand)
             {
@@ -52,7 +52,7 @@ namespace MelveLor.Command
             // replaced.
             if (e.OldValue != null)((ICommand)e.OldValue).CanExecuteChanged -= command.OnCommandCanExecuteChanged;
             if (e.NewValue != null)((ICommand)e.NewValue).CanExecuteChanged += command.OnCommandCanExecuteChanged;
-            command.IsEnable();
+            command.UpdateIsEnabled();
         }
         /// <summary>
         /// 命令
@@ -74,7 +74,7 @@ namespace MelveLor.Command
         {
             // These properties are registered on EventToCommand only, so d is always one.
             EventToCommand command = d as EventToCommand;
-            command.IsEnable();
+            command.UpdateIsEnabled();
         }
         /// <summary>
         /// 命令参数
@@ -95,7 +95,7 @@ namespace MelveLor.Command
         private static void OnPassEventArgsToCommand(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             EventToCommand command = d as EventToCommand;
-            command.IsEnable();
+            command.UpdateIsEnabled();
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace MelveLor.Command
         private static void OnCommandTargetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             EventToCommand command = d as EventToCommand;
-            command.IsEnable();
+            command.UpdateIsEnabled();
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace MelveLor.Command
         /// <summary>
         /// 能否执行命令
         /// </summary>
-        private void IsEnable()
+        private void UpdateIsEnabled()
         {
             var associatedObject = AssociatedObject;
             // IsEnabled is left alone in argument-passing mode, because CanExecute then depends on
@@ -162,7 +162,7 @@ namespace MelveLor.Command
         /// <param name="e"></param>
         private void OnCommandCanExecuteChanged(object sender, EventArgs e)
         {
-            IsEnable();
+            UpdateIsEnabled();
         }
 
         #endregion

@@ -29,10 +29,10 @@ namespace MelveLor.View.Behaviors
         public bool CanHorizontalDrag { get; set; }
 
         /// <summary>
-        /// A is the deceleration for the glide after release, in pixels per second squared. Glide
-        /// time is |speed| / A, so a larger A gives a shorter glide.
+        /// Acceleration is the deceleration for the glide after release, in pixels per second
+        /// squared. Glide time is |speed| / Acceleration, so a larger value gives a shorter glide.
         /// </summary>
-        public double A { get; set; } = 600;
+        public double Acceleration { get; set; } = 600;
         /// <summary>
         /// 构造函数
         /// </summary>
@@ -196,10 +196,11 @@ namespace MelveLor.View.Behaviors
             animation = new FrameStoryboard();
             if (x != 0 && this.CanHorizontalDrag)
             {
-                // Example: 30 px in 0.03 s gives v = 1000 px/s. With A = 600 the glide lasts about
-                // 1.67 s and travels v·|v|/(2A) ≈ 833 px, at an average speed of v/2.
+                // Example: 30 px in 0.03 s gives v = 1000 px/s. With Acceleration = 600 the glide
+                // lasts about 1.67 s and travels v·|v|/(2·Acceleration) ≈ 833 px, at an average speed
+                // of v/2.
                 double v = x / t;
-                double time = Math.Abs(v / A);
+                double time = Math.Abs(v / Acceleration);
                 double path = v / 2;
                 double len = path * time;
                 // A glide past an end is cut to the end and keeps the average speed v/2. With 200
@@ -215,7 +216,7 @@ namespace MelveLor.View.Behaviors
                     time = len / path;
                 }
                 // The ease-out starts fast and slows to a stop over the computed time.
-                FrameAnimation frame1 = new ()
+                FrameAnimation frame = new ()
                 {
                     From = scroll.HorizontalOffset,
                     To = scroll.HorizontalOffset + len,
@@ -226,13 +227,13 @@ namespace MelveLor.View.Behaviors
                         scroll.ScrollToHorizontalOffset(value);
                     }
                 };
-                animation.Children.Add(frame1);
+                animation.Children.Add(frame);
             }
             if (y != 0 && this.CanVerticalDrag)
             {
                 // This is the same calculation as the horizontal glide, on the vertical axis.
                 double v = y / t;
-                double time = Math.Abs(v / A);
+                double time = Math.Abs(v / Acceleration);
                 double path = v / 2;
                 double len = path * time;
                 if (len + scroll.VerticalOffset > scroll.ScrollableHeight)
@@ -245,7 +246,7 @@ namespace MelveLor.View.Behaviors
                     len = -scroll.VerticalOffset;
                     time = len / path;
                 }
-                FrameAnimation frame2 = new()
+                FrameAnimation frame = new()
                 {
                     From = scroll.VerticalOffset,
                     To = scroll.VerticalOffset + len,
@@ -256,7 +257,7 @@ namespace MelveLor.View.Behaviors
                         scroll.ScrollToVerticalOffset(value);
                     }
                 };
-                animation.Children.Add(frame2);
+                animation.Children.Add(frame);
             }
             animation.Start();
         }

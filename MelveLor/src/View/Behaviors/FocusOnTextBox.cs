@@ -120,8 +120,7 @@ namespace MelveLor.View.Behaviors
                 // Any Win32 caret on the main window's GUI thread counts as typing in progress and
                 // blocks refocusing.
                 var focusWindow = new WindowInteropHelper(Application.Current.MainWindow).Handle;
-                var c = IntPtr.Zero;
-                uint focusThreadID = User32.GetWindowThreadProcessId(focusWindow, c);
+                uint focusThreadID = User32.GetWindowThreadProcessId(focusWindow, IntPtr.Zero);
 
                 GUITHREADINFO vs = new GUITHREADINFO();
                 // GetGUIThreadInfo requires cbSize to hold the structure size before the call.

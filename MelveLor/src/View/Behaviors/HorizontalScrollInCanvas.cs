@@ -24,7 +24,7 @@ namespace MelveLor.View.Behaviors
         FrameAnimation ani;
 
         /// <summary>
-        /// Deceleration in pixels per second squared for the glide, used as A is in
+        /// Deceleration in pixels per second squared for the glide, used as Acceleration is in
         /// DragOnScrollViewer.
         /// </summary>
         double acceleration = 600;

@@ -181,39 +181,39 @@ namespace MelveLor.View.Behaviors
             var last = points.Last();
 
             //之前的距离集合，仅限于30毫秒之内的移动. [感觉之前的距离没有太多的意义.只要一直保持移动性，就可以继续加速，由于针对的是瞬间速度，那么很少的移动距离也应该就足够了,针对100个像素的错误稳差]
-            var points2 = points.Where(q => q.Value > last.Value.AddMilliseconds(-30)).ToList();
+            var recent = points.Where(q => q.Value > last.Value.AddMilliseconds(-30)).ToList();
 
             //点数不足时无法计算加速度；所有点在同一时钟刻度内时，时间差为0，同样无法计算
-            if (points2.Count < 2 || points2.First().Value == last.Value)
+            if (recent.Count < 2 || recent.First().Value == last.Value)
             {
                 //给了极短的惯性效果
                 Move(0, 0.3);
                 return;
             }
 
-            var first = points2.First();
+            var first = recent.First();
 
             //[获得 目标位置到现在移动结束的 时间差]
             var ds = (last.Value - first.Value).TotalSeconds;
-            var Y2 = last.Key.Y - first.Key.Y;
+            var y = last.Key.Y - first.Key.Y;
             // Speed in px/s, taken only over the samples from the last 30 ms before release.
-            var v2 = Y2 / ds;
+            var v = y / ds;
 
             //求 加速度
-            var t = Math.Abs(v2 / acceleration);
+            var t = Math.Abs(v / acceleration);
 
             //使用 Vt=Y/t=v0+1/2*a*t
 
-            var v3 = v2 / 2;//因为减速到0
+            var path = v / 2;//因为减速到0
 
             
 
-            // Distance for an even slowdown to zero is the average speed (half of v2) times t.
-            var xx = v3 * t;
+            // Distance for an even slowdown to zero is the average speed (half of v) times t.
+            var len = path * t;
 
             // Example: 1200 px/s gives t = 2 s and a glide of 600 × 2 = 1200 px. Move caps the
             // duration at 0.6 s, but the distance stays the same.
-            Move(xx, t);
+            Move(len, t);
         }
         #endregion
 

@@ -207,8 +207,7 @@ namespace MelveLor.View.Controls
             double dbYOffsetReal = v / 2 * t; // 惯性方向的偏移量
             #endregion
 
-            double offset = dbYOffsetReal;
-            Move(offset, t);
+            Move(dbYOffsetReal, t);
         }
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)

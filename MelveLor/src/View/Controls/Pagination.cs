@@ -252,7 +252,7 @@ namespace MelveLor.View.Controls
                 {
                     // Count 23 with PageSize 10 gives 3 pages; Count 0 gives 0 pages and PageIndex
                     // 0.
-                    PageCount = (int)Math.Ceiling((double)Count / (double)PageSize);
+                    PageCount = (int)Math.Ceiling((double)Count / PageSize);
                     // Setting PageIndex raises OnPageIndexChanged, which queues another UpdateView
                     // when the value changes.
                     PageIndex = PageCount == 0 ? 0 : 1;

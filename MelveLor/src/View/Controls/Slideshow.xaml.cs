@@ -128,7 +128,7 @@ namespace MelveLor.View.Controls
                 frame = new FrameAnimation()
                 {
                     From = width,
-                    Duration = (Duration)TimeSpan.FromSeconds(duration),
+                    Duration = TimeSpan.FromSeconds(duration),
                     EasingFunction = new System.Windows.Media.Animation.PowerEase() { EasingMode = System.Windows.Media.Animation.EasingMode.EaseInOut, Power = 2 },
                     NewFrame = (value) =>
                     {

@@ -115,15 +115,14 @@ namespace MelveLor.View.Counter {
             this.Loaded += OnLoadedOnce;
             this.Unloaded += OnUnloaded;
 
-            ICounterLeft counter_left;
             if (Global.Setting.IsDinner) {
                 // The left panel is chosen once per instance. Dinner takes precedence over
                 // catering, and retail is the fallback.
-                this.main_left.Content = counter_left = (CounterLeft = new CounterLeftOfDinner());
+                this.main_left.Content = CounterLeft = new CounterLeftOfDinner();
             } else if (Global.Setting.IsCatering) {
-                this.main_left.Content = counter_left = (CounterLeft = new CounterLeftOfCatering());
+                this.main_left.Content = CounterLeft = new CounterLeftOfCatering();
             } else {
-                this.main_left.Content = counter_left = (CounterLeft = new CounterLeftOfRetail());
+                this.main_left.Content = CounterLeft = new CounterLeftOfRetail();
             }
             this.CounterLeft.Search = Search;
 
@@ -306,7 +305,7 @@ namespace MelveLor.View.Counter {
                 } else {
                     this.Order.Products.Add(product);
                 }
-            } else if (_product.PricingMethod == 1) { // 称重
+            } else if (_product.PricingMethod == PricingMethod.ByWeight) { // 称重
                 // A store barcode is 13 characters, and characters 2 to 6 must equal the product
                 // number. Characters 7 to 9 give the whole part of the weight and 10 to 11 the
                 // decimals. For example, "00125" in positions 7 to 11 becomes "001.25", which is

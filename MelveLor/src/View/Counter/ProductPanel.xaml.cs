@@ -132,20 +132,20 @@ namespace MelveLor.View.Counter
                 var display_width = dr.Display.ActualWidth;
                 var display_height = dr.Display.ActualHeight;
                 var product = new ProductItem(false);
-                var margin = product.Content as FrameworkElement;
+                var tile = product.Content as FrameworkElement;
                 // Counts how many whole tiles fit across. For example, a 1000-wide display with a
                 // 180-wide tile and 10 margin each side gives 5.
-                var width = (display_width / (margin.Width + margin.Margin.Left + margin.Margin.Right));
-                var height = (display_height / (margin.Height + margin.Margin.Top + margin.Margin.Bottom));
+                var columns = (display_width / (tile.Width + tile.Margin.Left + tile.Margin.Right));
+                var rows = (display_height / (tile.Height + tile.Margin.Top + tile.Margin.Bottom));
                 // No whole tile fits yet (e.g. zero width before layout); the next SizeChanged
                 // calculates again.
-                if ((int)width == 0) return;
+                if ((int)columns == 0) return;
                 // Stretches the tiles to fill the row. 1000 / 5 - 20 gives 180.
-                width_product_item = display_width / (int)width - (margin.Margin.Left + margin.Margin.Right);
+                width_product_item = display_width / (int)columns - (tile.Margin.Left + tile.Margin.Right);
                 productItemOfAdd.DesignWidth = width_product_item;
                 // Counts only full columns but includes a partly visible last row. With 5 columns
                 // and a height of 3.1 tiles the page size is 20.
-                PageSize = (int)width * (int)Math.Ceiling(height);
+                PageSize = (int)columns * (int)Math.Ceiling(rows);
 
                 if (!dr.IsEnd)
                 {

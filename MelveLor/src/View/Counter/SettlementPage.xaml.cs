@@ -97,7 +97,7 @@ namespace MelveLor.View.Counter
             data.Clear();
             var cash = GetImageAndMargin("现金");
             var stadcard = GetImageAndMargin("储值卡");
-            var saomaprint = GetImageAndMargin("扫码支付");
+            var saoma = GetImageAndMargin("扫码支付");
             var weixin = GetImageAndMargin("微信");
             var zhifubao = GetImageAndMargin("支付宝");
             var bank = GetImageAndMargin("银行卡");
@@ -121,7 +121,7 @@ namespace MelveLor.View.Counter
 
             if (enable.p_scanpay)
             {
-                data.Add(new PaymentInfo { Name = "扫码支付", Image = saomaprint.Item1, MarginOfImage = saomaprint.Item2 });
+                data.Add(new PaymentInfo { Name = "扫码支付", Image = saoma.Item1, MarginOfImage = saoma.Item2 });
             }
             if (enable.p_weChatpay)
             {

@@ -125,7 +125,7 @@ namespace MelveLor.View.Member
                 result.Data = new Tuple<int, bool>(data.Count, data.Count == r.Data.Item1);
                 result.IsSucc = true;
 
-                return response = new Tuple<bool, ResultInfo<Tuple<int, bool>>>(token.IsCancellationRequested, result);
+                return new Tuple<bool, ResultInfo<Tuple<int, bool>>>(token.IsCancellationRequested, result);
             }
             finally
             {
@@ -174,7 +174,7 @@ namespace MelveLor.View.Member
                 result.Data = new Tuple<int, bool>(data.Count, Controller.Members.Count + data.Count == r.Data.Item1);
                 result.IsSucc = true;
 
-                return response = new Tuple<bool, ResultInfo<Tuple<int, bool>>>(token.IsCancellationRequested, result);
+                return new Tuple<bool, ResultInfo<Tuple<int, bool>>>(token.IsCancellationRequested, result);
             }
             finally
             {

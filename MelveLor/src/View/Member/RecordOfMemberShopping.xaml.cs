@@ -73,7 +73,7 @@ namespace MelveLor.View.Member
                 }
                 // Item2, the finished flag, is true when the orders returned by this request equal
                 // RowCount, compared as decimal.
-                result.Data = new Tuple<int, bool>(resultData.Count, (decimal)fetched == innerResult.Data.RowCount);
+                result.Data = new Tuple<int, bool>(resultData.Count, fetched == innerResult.Data.RowCount);
                 result.IsSucc = true;
                 return new Tuple<bool, ResultInfo<Tuple<int, bool>>>(token.IsCancellationRequested, result);
             }
@@ -121,7 +121,7 @@ namespace MelveLor.View.Member
                     var data = new Tuple<OrderModel, PrinterTemplateData>(item, printData);
                     resultData.Add(data);
                 }
-                result.Data = new Tuple<int, bool>(resultData.Count, (decimal)(countOfFetched + fetched) == innerResult.Data.RowCount);
+                result.Data = new Tuple<int, bool>(resultData.Count, countOfFetched + fetched == innerResult.Data.RowCount);
                 result.IsSucc = true;
                 return new Tuple<bool, ResultInfo<Tuple<int, bool>>>(token.IsCancellationRequested, result);
             }

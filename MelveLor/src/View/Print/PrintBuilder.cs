@@ -152,8 +152,7 @@ namespace MelveLor.View.Print
                   });
                 // StandardPrintController prints without the status dialog that PrintDocument
                 // shows by default.
-                var controller = new StandardPrintController();
-                doc.PrintController = controller;
+                doc.PrintController = new StandardPrintController();
                 doc.Print();
                 return true;
             }
@@ -171,18 +170,18 @@ namespace MelveLor.View.Print
         /// <param name="record"></param>
         public static void Print(PrintRecord record)
         {
-            PrinterTemplateType temp;
+            PrinterTemplateType templateType;
 
             // Code holds the enum name written by GetPrintRecord. A record whose code no longer
             // names a template is dropped silently.
-            if (!Enum.TryParse<PrinterTemplateType>(record.Code, out temp))
+            if (!Enum.TryParse<PrinterTemplateType>(record.Code, out templateType))
                 return;
 
             // IsPrintRecord is only set here. It makes GetPrinters keep only the recorded printer,
             // and makes GetPrintRecord reuse this record instead of creating a new one.
             PrintBuilder builder = new PrintBuilder()
             {
-                PrinterTemplateType = temp,
+                PrinterTemplateType = templateType,
                 PrintRecord = record,
                 IsPrintRecord = true,
             };
@@ -193,7 +192,7 @@ namespace MelveLor.View.Print
             switch (record.DataType)
             {
                 case 1:
-                    switch (temp)
+                    switch (templateType)
                     {
                         // Label types decode into PageInfoOfLabel and every other type into
                         // PageInfo.
@@ -209,7 +208,7 @@ namespace MelveLor.View.Print
                     }
                     break;
                 case 2:
-                    switch (temp)
+                    switch (templateType)
                     {
                         case PrinterTemplateType.Template_Connect:
                             builder.ConnectTemplateData = JsonConvert.DeserializeObject<ConnectTemplateData>(record.PrintData);
@@ -601,8 +600,7 @@ namespace MelveLor.View.Print
                     if (queue == null)
                         continue;
 
-                    bool flag = new PageInfoToPrintDocumentBuilder(PageInfo).Print(queue.FullName, (short)copies);
-                    if (flag) record.Success += copies;
+                    if (new PageInfoToPrintDocumentBuilder(PageInfo).Print(queue.FullName, (short)copies)) record.Success += copies;
                     if (CanRecord) NetPrinter.Instance.AddOrUpdateRecord(record);
                 }
             });
@@ -664,8 +662,7 @@ namespace MelveLor.View.Print
                     if (queue == null)
                         continue;
 
-                    bool flag = new PageInfoOfLabelToPrintDocumentBuilder(PageInfoOfLabel).Print(queue.FullName, (short)copies);
-                    if (flag) record.Success += copies;
+                    if (new PageInfoOfLabelToPrintDocumentBuilder(PageInfoOfLabel).Print(queue.FullName, (short)copies)) record.Success += copies;
                     if (CanRecord) NetPrinter.Instance.AddOrUpdateRecord(record);
                 }
             });
@@ -703,8 +700,7 @@ namespace MelveLor.View.Print
                 if (queue == null)
                     continue;
 
-                bool flag = template.Print(queue);
-                if (flag) record.Success += copies;
+                if (template.Print(queue)) record.Success += copies;
                 if (CanRecord) NetPrinter.Instance.AddOrUpdateRecord(record);
             }
         }

@@ -11,7 +11,7 @@ namespace MelveLor.View.Print
         public PrinterSetting(int printerType)
         {
             InitializeComponent();
-            DataContext = new PrinterSettingController() { PrintModel = printerType };
+            DataContext = new PrinterSettingController() { PrinterType = printerType };
         }
     }
 }

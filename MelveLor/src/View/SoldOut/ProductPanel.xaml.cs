@@ -106,17 +106,17 @@ namespace MelveLor.View.SoldOut
                     var height = dr.Display.ActualHeight;
 
                     //计算每页产品数量
-                    var t = new ProductItem(true);
-                    var items = t.Content as FrameworkElement;
+                    var product = new ProductItem(true);
+                    var tile = product.Content as FrameworkElement;
                     // Columns round down and rows round up, so a partly visible row still counts.
                     // For example, width 1000 with a 180 tile and 5+5 margins gives 5 columns, and
                     // the tile width becomes 1000/5-10 = 190 so the row is filled.
-                    int col = (int)(width / (items.Width + items.Margin.Left + items.Margin.Right));
-                    int row = (int)Math.Ceiling(height / (items.Height + items.Margin.Top + items.Margin.Bottom));
+                    int col = (int)(width / (tile.Width + tile.Margin.Left + tile.Margin.Right));
+                    int row = (int)Math.Ceiling(height / (tile.Height + tile.Margin.Top + tile.Margin.Bottom));
                     // No whole tile fits yet (e.g. zero width before layout); the next SizeChanged
                     // calculates again.
                     if (col == 0) return;
-                    width_product_item = width / col - (items.Margin.Left + items.Margin.Right);
+                    width_product_item = width / col - (tile.Margin.Left + tile.Margin.Right);
                     productItemOfAdd.DesignWidth = width_product_item;
                     PageSize = col * row;
 

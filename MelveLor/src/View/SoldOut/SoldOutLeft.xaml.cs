@@ -50,7 +50,6 @@ namespace MelveLor.View.SoldOut
         private Tuple<bool, ResultInfo<Tuple<int, bool>>> BeginRefresh(CancellationToken token)
         {
             var result = new ResultInfo<Tuple<int, bool>>();
-            var value = new Tuple<bool, ResultInfo<Tuple<int, bool>>>(false, result);
 
             // Everything is fetched in one call, so the result reports the end as reached.
             var tempResult = DataSynchronize.Instance.SyncProduct.GetSoldOutAndUpdate();

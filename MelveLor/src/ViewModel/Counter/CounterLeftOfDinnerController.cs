@@ -82,11 +82,11 @@ namespace MelveLor.ViewModel.Counter
             get { return this.order; }
             set
             {
-                SettleOfOrder order_new = this.order;
+                SettleOfOrder order_old = this.order;
                 if (this.Set(ref this.order, value))
                 {
-                    if (order_new != null)
-                        order_new.Products.CollectionChanged -= this.OnProductsCollectionChanged;
+                    if (order_old != null)
+                        order_old.Products.CollectionChanged -= this.OnProductsCollectionChanged;
                     if (value != null)
                         value.Products.CollectionChanged += this.OnProductsCollectionChanged;
                 }
@@ -413,10 +413,10 @@ namespace MelveLor.ViewModel.Counter
                     }
                     if (this.Table.without_list != null)
                     {
-                        ResultInfo<bool> rt_math = OrderService.UpdateTableRowByRowName(Global.Setting.Token, "without_list", $"sv_person_num={val.ToString()}", $"sv_without_list_id='{this.Table.without_list.sv_without_list_id}'");
-                        if (!rt_math.IsSucc)
+                        ResultInfo<bool> rt_person = OrderService.UpdateTableRowByRowName(Global.Setting.Token, "without_list", $"sv_person_num={val.ToString()}", $"sv_without_list_id='{this.Table.without_list.sv_without_list_id}'");
+                        if (!rt_person.IsSucc)
                         {
-                            result.Msg = rt_math.Msg;
+                            result.Msg = rt_person.Msg;
                             return;
                         }
                     }
@@ -451,8 +451,8 @@ namespace MelveLor.ViewModel.Counter
             loading.Show();
             ThreadHelper.CreateThread(new Action(() =>
             {
-                OperateCateringTableModel operates_list = new OperateCateringTableModel { OperateTableId = this.Table.sv_table_id, OperateType = EnumOperateCateringTable.清台 };
-                ResultInfo<bool> result = CateringService.OperateCateringTableByOperateType(Global.Setting.Token, operates_list);
+                OperateCateringTableModel operate = new OperateCateringTableModel { OperateTableId = this.Table.sv_table_id, OperateType = EnumOperateCateringTable.清台 };
+                ResultInfo<bool> result = CateringService.OperateCateringTableByOperateType(Global.Setting.Token, operate);
                 DispatcherHelper.Invoke(new Action(() =>
                 {
                     loading.Close();
@@ -496,18 +496,18 @@ namespace MelveLor.ViewModel.Counter
                     Product product_buy = ele.Product;
                     if (product_buy.OnlineId == 0)
                         continue;
-                    ResultInfo<decimal?> rt_String = PublicResources.CanShopping(product_buy.OnlineId, ele.QuantityOfBuy);
-                    if (!rt_String.IsSucc)
+                    ResultInfo<decimal?> rt_shopping = PublicResources.CanShopping(product_buy.OnlineId, ele.QuantityOfBuy);
+                    if (!rt_shopping.IsSucc)
                     {
-                        if (!rt_String.Data.HasValue || rt_String.Data.Value == 0)
+                        if (!rt_shopping.Data.HasValue || rt_shopping.Data.Value == 0)
                         {
                             list_msg.Add(product_buy.Name + "已沽清");
                             continue;
                         }
                         else
                         {
-                            list_msg.Add($"{product_buy.Name}沽清仅剩{rt_String.Data.Value.ToString("0.###")}");
-                            ele.QuantityOfBuy = rt_String.Data.Value;
+                            list_msg.Add($"{product_buy.Name}沽清仅剩{rt_shopping.Data.Value.ToString("0.###")}");
+                            ele.QuantityOfBuy = rt_shopping.Data.Value;
                         }
                     }
                     //是否新菜
@@ -742,13 +742,13 @@ namespace MelveLor.ViewModel.Counter
             loading.Show();
             ThreadHelper.CreateThread(new Action(() =>
             {
-                OperateCateringTableModel operates_list = new OperateCateringTableModel
+                OperateCateringTableModel operate = new OperateCateringTableModel
                 {
                     OperateTableId = this.Table.sv_table_id,
                     OperateType = EnumOperateCateringTable.换台,
                     ChangeOrFightCateringTableId = table_new.sv_table_id
                 };
-                ResultInfo<bool> result = CateringService.OperateCateringTableByOperateType(Global.Setting.Token, operates_list);
+                ResultInfo<bool> result = CateringService.OperateCateringTableByOperateType(Global.Setting.Token, operate);
                 DispatcherHelper.Invoke(new Action(() =>
                 {
                     loading.Close();
@@ -874,7 +874,7 @@ namespace MelveLor.ViewModel.Counter
         /// </summary>
         private void ConfirmedOfPlaceOrder()
         {
-            this.Order.ShopName = ((sv_usershop)Global.Setting.UserInfo).sv_us_name;
+            this.Order.ShopName = Global.Setting.UserInfo.sv_us_name;
             Loading loading = new Loading("正在下单...");
             loading.Show();
             ThreadHelper.CreateThread(new Action(() =>

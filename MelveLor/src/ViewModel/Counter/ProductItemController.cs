@@ -247,12 +247,12 @@ namespace MelveLor.ViewModel.Counter
         void SetFlagTxt()
         {
             // The set marker wins: a product with ProductType 2 shows "套" even if its
-            // PricingMethod is 1.
+            // PricingMethod is ByWeight.
             if (Product == null)
                 FlagTxt = null;
             else if (Product.ProductType == 2)
                 FlagTxt = "套";
-            else if (Product.PricingMethod == 1)
+            else if (Product.PricingMethod == PricingMethod.ByWeight)
                 FlagTxt = "称";
             else
                 FlagTxt = null;
@@ -274,8 +274,7 @@ namespace MelveLor.ViewModel.Counter
             // A product that is not in the cart gets the default Value, which is 0.
             CountOfShopping = Global.Setting.ProductsOfShopping.FirstOrDefault(q => q.Key == Product.OnlineId).Value;
             // Only products that CanSoldOut accepts get a remaining count.
-            var soldOut = DataHelper.CanSoldOut(Product.OnlineId);
-            if (soldOut)//可以在沽清中显示，执行沽清business
+            if (DataHelper.CanSoldOut(Product.OnlineId))//可以在沽清中显示，执行沽清business
             {
                 if (Product.IsSoldOut)
                 {//自动沽清

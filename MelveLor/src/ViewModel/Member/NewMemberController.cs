@@ -230,7 +230,7 @@ namespace MelveLor.ViewModel.Member
                 this.Member.AmountOfRecharge = this.Amount.HasValue ? this.Amount.Value : 0;
                 this.Member.AmountOfGive = this.AmountOfGive.HasValue ? this.AmountOfGive.Value : 0;
                 this.Member.UserId = Global.Setting.UserInfo.user_id;
-                this.Member.ShopName = ((sv_usershop)Global.Setting.UserInfo).sv_us_name;
+                this.Member.ShopName = Global.Setting.UserInfo.sv_us_name;
                 this.Member.Creator = Global.Setting.Salesclerk.SalesclerkId ?? Global.Setting.UserInfo.user_id;
                 this.Member.CreatedDate = DateTime.Now;
             }
@@ -365,8 +365,7 @@ namespace MelveLor.ViewModel.Member
                 View.Controls.TextPrompt.Show("请输入手机", 1000);
                 return false;
             }
-            var result = RegexHelper.IsMatch(this.Member.Phone, RegularType.Phone, RegexOptions.IgnoreCase);
-            if (!result)
+            if (!RegexHelper.IsMatch(this.Member.Phone, RegularType.Phone, RegexOptions.IgnoreCase))
             {
                 View.Controls.TextPrompt.Show("请输入正确的手机", 1000);
                 return false;
@@ -380,8 +379,7 @@ namespace MelveLor.ViewModel.Member
             //email
             if (!string.IsNullOrEmpty(this.Member.Email))
             {
-                result = RegexHelper.IsMatch(this.Member.Email, RegularType.EMail, RegexOptions.IgnoreCase);
-                if (!result)
+                if (!RegexHelper.IsMatch(this.Member.Email, RegularType.EMail, RegexOptions.IgnoreCase))
                 {
                     View.Controls.TextPrompt.Show("请输入正确的email", 1000);
                     return false;

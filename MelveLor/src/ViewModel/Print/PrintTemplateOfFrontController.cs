@@ -291,7 +291,7 @@ namespace MelveLor.ViewModel.Print
                     BeginTime = DateTime.Now.Date,
                     EndTime = DateTime.Now,
                     Cashier = Global.Setting.Salesclerk.SalesclerkName ?? Global.Setting.UserInfo.sv_code_Name,
-                    ShopName = ((sv_usershop)Global.Setting.UserInfo).sv_us_name,
+                    ShopName = Global.Setting.UserInfo.sv_us_name,
                     Turnover = 12345,
                     CountOfPay = 123
                 };

@@ -233,7 +233,6 @@ namespace MelveLor.ViewModel.Print
         /// </summary>
         private void Init()
         {
-            int level = 12;
             ltd = new LabelTemplateData
             {
                 ShopName = "店铺名称（广州店）",
@@ -241,7 +240,7 @@ namespace MelveLor.ViewModel.Print
                 Title = "原味奶茶",//商品名称
                 Taste = new List<string> { "大杯", "少冰", "微糖" },
                 UnitPrice = 18,
-                UnitPriceOfMember = level,
+                UnitPriceOfMember = 12,
                 TotalPrice = 18,
                 SerialNo = "A019",//流水号
                 OrderNo = "0143",//账单号

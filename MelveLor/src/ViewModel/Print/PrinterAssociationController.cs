@@ -107,13 +107,12 @@ namespace MelveLor.ViewModel.Print
                     foreach (var category in categories)
                     {
                         var isSelected = associations.Any(q => q.CategoryIdJson.Split(',').Contains(category.OnlineId.ToString()));
-                        var result = new Dictionary<string, object>
+                        list.Add(new Dictionary<string, object>
                         {
                             { "Name", category.Name},
                             { "Id",category.OnlineId },
                             { "IsSelected", isSelected }
-                        };
-                        list.Add(result);
+                        });
                     }
                     this.CategoryList = list;
                     this.IsAllSelected = this.CategoryList.All(q => (bool)q["IsSelected"]);
@@ -161,13 +160,13 @@ namespace MelveLor.ViewModel.Print
                         sv_printer_id = printerId
                     });
                 }
-                var product = new RapidSetProcutModel()
+                var model = new RapidSetProcutModel()
                 {
                     ProcutCategoryList = list,
                     sv_printer_id = printerId,
                     user_id = Global.Setting.UserInfo.user_id
                 };
-                var result = Selvania.DAL.PrintService.RapidSetProcut(Selvania.Common.Global.Setting.Token, product);
+                var result = Selvania.DAL.PrintService.RapidSetProcut(Selvania.Common.Global.Setting.Token, model);
                 DispatcherHelper.Invoke(() =>
                 {
                     loading.Close();

@@ -58,7 +58,7 @@ namespace MelveLor.ViewModel.Print
             DataSynchronize.Instance.SyncPrintConfig.GetOrSync(result =>
             {
                 if (!result.IsSucc) { TextPrompt.Show(result.Msg, 1000); return; }
-                Printers = result.Data.Where(q => q.sv_printer_type == PrintModel).ToList();
+                Printers = result.Data.Where(q => q.sv_printer_type == PrinterType).ToList();
             });
         }
 
@@ -69,7 +69,7 @@ namespace MelveLor.ViewModel.Print
         /// <summary>
         /// 打印机类型
         /// </summary>
-        public int PrintModel
+        public int PrinterType
         { get; set; }
 
         /// <summary>

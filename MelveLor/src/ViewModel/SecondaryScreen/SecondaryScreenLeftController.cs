@@ -116,8 +116,7 @@ namespace MelveLor.ViewModel.SecondaryScreen
                     // has a non-zero OnlineId are counted. After Reset there is no order and the
                     // count stays 0.
                     if (Order == null) return;
-                    var list = Order.Products.Where(q => q.Product.OnlineId != 0);
-                    CountInShopping = list.Count();
+                    CountInShopping = Order.Products.Where(q => q.Product.OnlineId != 0).Count();
                 })
             });
         }

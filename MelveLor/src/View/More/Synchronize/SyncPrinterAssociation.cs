@@ -126,13 +126,13 @@ namespace MelveLor.View.More.Synchronize
           var index = printerAssociations.FindIndex(q => q.OnlineId == dbPrinterAssociation.OnlineId);
           if (index >= 0)
           {
-            var employee = printerAssociations[index];
+            var printerAssociation = printerAssociations[index];
             // Keeping the local OfflineId makes the update address the existing row.
-            employee.OfflineId = dbPrinterAssociation.OfflineId;
-            employee.UserId = Global.Setting.UserInfo.user_id;
-            if (string.IsNullOrEmpty(employee.Modifier)) employee.Modifier = Global.Setting.UserInfo.user_id;
-            if (employee.ModifyDate == DateTime.MinValue) employee.ModifyDate = DateTime.Now;
-            db.Update(employee);
+            printerAssociation.OfflineId = dbPrinterAssociation.OfflineId;
+            printerAssociation.UserId = Global.Setting.UserInfo.user_id;
+            if (string.IsNullOrEmpty(printerAssociation.Modifier)) printerAssociation.Modifier = Global.Setting.UserInfo.user_id;
+            if (printerAssociation.ModifyDate == DateTime.MinValue) printerAssociation.ModifyDate = DateTime.Now;
+            db.Update(printerAssociation);
           }
           else
           {
@@ -140,18 +140,18 @@ namespace MelveLor.View.More.Synchronize
           }
         }
         //insert
-        foreach (var employee in printerAssociations)
+        foreach (var printerAssociation in printerAssociations)
         {
           // Checks against the rows read at the start. A server OnlineId not yet stored is added
           // once per occurrence in the list.
-          if (dbPrinterAssociations.All(q => q.OnlineId != employee.OnlineId))
+          if (dbPrinterAssociations.All(q => q.OnlineId != printerAssociation.OnlineId))
           {
-            employee.UserId = Global.Setting.UserInfo.user_id;
-            if (string.IsNullOrEmpty(employee.Creator)) employee.Creator = Global.Setting.UserInfo.user_id;
-            if (employee.CreatedDate == DateTime.MinValue) employee.CreatedDate = DateTime.Now;
-            if (string.IsNullOrEmpty(employee.Modifier)) employee.Modifier = Global.Setting.UserInfo.user_id;
-            if (employee.ModifyDate == DateTime.MinValue) employee.ModifyDate = DateTime.Now;
-            db.Add(employee);
+            printerAssociation.UserId = Global.Setting.UserInfo.user_id;
+            if (string.IsNullOrEmpty(printerAssociation.Creator)) printerAssociation.Creator = Global.Setting.UserInfo.user_id;
+            if (printerAssociation.CreatedDate == DateTime.MinValue) printerAssociation.CreatedDate = DateTime.Now;
+            if (string.IsNullOrEmpty(printerAssociation.Modifier)) printerAssociation.Modifier = Global.Setting.UserInfo.user_id;
+            if (printerAssociation.ModifyDate == DateTime.MinValue) printerAssociation.ModifyDate = DateTime.Now;
+            db.Add(printerAssociation);
           }
         }
         //syncRecord

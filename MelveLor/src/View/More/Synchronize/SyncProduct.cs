@@ -113,7 +113,7 @@ namespace MelveLor.View.More.Synchronize
                             return;
                         }
 
-                        totalCount = (int)info.Data.Item1;
+                        totalCount = info.Data.Item1;
                         list.AddRange(info.Data.Item2);
                     } while (pageIndex++ * pageSize < totalCount);
 

@@ -180,25 +180,25 @@ namespace MelveLor.View.More.Synchronize
             {
                 using (var db = new DataBase())
                 {
-                    var p = db.Set<ProductCategory>().Where(a => a.UserId == Global.Setting.UserInfo.user_id);
+                    var query = db.Set<ProductCategory>().Where(a => a.UserId == Global.Setting.UserInfo.user_id);
 
                     // An empty list deletes every stored category for the user.
-                    var dbProducts = p.ToList();
-                    foreach (var item in dbProducts)
+                    var dbCategories = query.ToList();
+                    foreach (var item in dbCategories)
                     {
                         int index = categorys.FindIndex(q => q.OnlineId == item.OnlineId);
                         if (index >= 0)
                         {
-                            var product = categorys[index];
+                            var category = categorys[index];
                             // The incoming object takes the stored row's OfflineId before it is
                             // written back.
-                            product.OfflineId = item.OfflineId;
-                            product.UserId = Global.Setting.UserInfo.user_id;
-                            if (string.IsNullOrEmpty(product.Modifier))
-                                product.Modifier = Global.Setting.UserInfo.user_id;
-                            if (product.ModifyDate == DateTime.MinValue)
-                                product.ModifyDate = DateTime.Now;
-                            db.Update(product);
+                            category.OfflineId = item.OfflineId;
+                            category.UserId = Global.Setting.UserInfo.user_id;
+                            if (string.IsNullOrEmpty(category.Modifier))
+                                category.Modifier = Global.Setting.UserInfo.user_id;
+                            if (category.ModifyDate == DateTime.MinValue)
+                                category.ModifyDate = DateTime.Now;
+                            db.Update(category);
                         }
                         else
                         {
@@ -210,7 +210,7 @@ namespace MelveLor.View.More.Synchronize
                     {
                         // Compared with the rows read before the deletes, so only OnlineIds never
                         // stored are added.
-                        if (dbProducts.All(q => q.OnlineId != item.OnlineId))
+                        if (dbCategories.All(q => q.OnlineId != item.OnlineId))
                         {
                             item.UserId = Global.Setting.UserInfo.user_id;
                             if (string.IsNullOrEmpty(item.Creator))
